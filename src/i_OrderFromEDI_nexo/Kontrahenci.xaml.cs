@@ -1,0 +1,110 @@
+using InsERT.Moria.ModelDanych;
+using NexoHelperClass.Core.NexoHelperClass;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Telerik.Windows.Controls;
+
+namespace i_OrderFromEDI_nexo
+{
+    /// <summary>
+    /// Interaction logic for Kontrahenci.xaml
+    /// </summary>
+    public partial class Kontrahenci : RadWindow
+    {
+        private InsERT.Moria.Klienci.IPodmioty podmioty = NexoHelperClass.Core.NexoHelperClass.Sfera.PodajObiektTypu<InsERT.Moria.Klienci.IPodmioty>();
+
+        public Kontrahenci()
+        {
+            InitializeComponent();
+
+            // Only companies with Id above 100000 are listed at first; the search below draws on
+            // all companies.
+            List<Podmiot> podmiots = podmioty.Dane.WszystkieFirmy().Where(x => x.Id > 100000).ToList();
+
+
+
+            for (int t = 0; t < podmiots.Count; t++)
+            {
+                listaKontrahentow.Items.Add(podmiots[t].NazwaSkrocona);
+                listaStatycznaPodmiotow.Add(podmiots[t]);
+            }
+        }
+
+        /// <summary>
+        /// Static, so shared by all windows; kept in step with the list items so a chosen name maps
+        /// back to its partner.
+        /// </summary>
+        static List<Podmiot> listaStatycznaPodmiotow = new List<Podmiot>();
+
+        private void tbSzukaj_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            // Empty text keeps the last results rather than restoring the full list.
+            if (tbSzukaj.Text != "")
+            {
+                List<Podmiot> podmiots1 = podmioty.Dane.WszystkieFirmy().Where(x => x.NazwaSkrocona.Contains(tbSzukaj.Text)).ToList();
+                List<Podmiot> podmiots2 = podmioty.Dane.WszystkieFirmy().Where(x => x.NIP.Contains(tbSzukaj.Text)).ToList();
+
+                // Adds tax-number matches after name matches, skipping ids already present, so
+                // each partner appears once.
+                for (int t = 0; t < podmiots2.Count; t++)
+                {
+                    if (!podmiots1.Select(x => x.Id).Contains(podmiots2[t].Id))
+                    {
+                        podmiots1.Add(podmiots2[t]);
+                    }
+
+                }
+
+                // Both lists are cleared and refilled together to stay in step.
+                listaKontrahentow.Items.Clear();
+                listaStatycznaPodmiotow.Clear();
+
+                for (int t = 0; t < podmiots1.Count; t++)
+                {
+                    listaKontrahentow.Items.Add(podmiots1[t].NazwaSkrocona);
+                    listaStatycznaPodmiotow.Add(podmiots1[t]);
+
+                }
+
+
+            }
+
+
+
+        }
+
+        private void btnWybierz_Click(object sender, RoutedEventArgs e)
+        {
+            if (listaKontrahentow.SelectedItem != null)
+            {
+                // Matched by short name, so if names repeat, the first stored partner is taken.
+                Podmiot podmiot = listaStatycznaPodmiotow.Where(x => x.NazwaSkrocona == listaKontrahentow.SelectedItem.ToString()).FirstOrDefault();
+                if (podmiot != null && podmiot.NIP != "")
+                {
+                    Ustawienia okno = new Ustawienia(podmiot.Id, podmiot.NazwaSkrocona, podmiot.NIP);
+                    okno.Owner = this;
+                    okno.ShowDialog();
+                }
+                else
+                {
+                    DialogParameters dp = new DialogParameters();
+                    dp.Header = "Błąd";
+                    dp.Content = "Wybrany klient nie posiada numeru NIP!";
+                    Alert(dp);
+                }
+
+            }
+            else
+            {
+                DialogParameters dp = new DialogParameters();
+                dp.Header = "Błąd !";
+                dp.Content = "\nWybierz klienta z listy !";
+                Alert(dp);
+
+            }
+        }
+    }
+}

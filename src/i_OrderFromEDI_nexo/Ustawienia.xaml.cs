@@ -1,0 +1,701 @@
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using Telerik.Windows.Controls;
+using PomocneECOD.OrderGlobals;
+using PomocneECOD.OrdersKlienta;
+using NexoHelperClass.Core;
+using InsERT.Moria.ModelDanych;
+
+namespace i_OrderFromEDI_nexo
+{
+    /// <summary>
+    /// Logika interakcji dla klasy Ustawienia.xaml
+    /// </summary>
+    public partial class Ustawienia : RadWindow
+    {
+        /// <summary>
+        /// Selects which object save and delete act on: false for the shared settings in global,
+        /// true for one customer's settings in local. Only the three-argument constructor sets it.
+        /// </summary>
+        bool lokalnie = false;
+        OrderSetingsGlobal global = new OrderSetingsGlobal();
+        OrderSetingsKlienta local = new OrderSetingsKlienta();
+        /// <summary>
+        /// Stays -1 unless the per-customer constructor ran.
+        /// </summary>
+        int _idWybranegoKlienta = -1;
+        string _nip;
+        string _nazwa;
+
+        public Ustawienia()
+        {
+            // The theme is set before InitializeComponent so the controls are created with it. The
+            // per-customer constructor does not set it.
+            StyleManager.ApplicationTheme = Properties.Settings.Default.Theme;
+            InitializeComponent();
+            string stan = "";
+            // The connection string is stored encrypted in settings and decrypted on every use.
+            using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
+            {
+                string query = "SELECT Wartosc FROM [dbo].[__welrobex_Parametry] WHERE Aplikacja = @aplikacja AND Nazwa = 'OrderGlobalSetings' ";
+                conn.Open();
+                using (SqlCommand command = new SqlCommand(query, conn))
+                {
+                    command.Parameters.AddWithValue("@aplikacja", Properties.Settings.Default.Nazwa);
+                    try
+                    {
+                        using (SqlDataReader reader = command.ExecuteReader())
+                        {
+                            if (reader.HasRows)
+                            {
+                                // If several rows match, the last one read wins.
+                                while (reader.Read())
+                                {
+                                    stan = reader["Wartosc"].ToString();
+                                }
+
+                            }
+                        }
+                    }
+                    catch (SqlException e)
+                    {
+                        string blad = e.Message;
+                    }
+                }
+            }
+            if (stan != "")
+            {
+                // The stored value is encrypted JSON; it is decrypted before deserializing. This
+                // constructor has no outer catch, so a decrypt or JSON failure propagates to
+                // whoever opens the window.
+                OrderSetingsGlobal temp = JsonConvert.DeserializeObject<OrderSetingsGlobal>(Pomocne.Szyfrowanie.Deszyfrujv2(stan));
+                global = null;
+                global = temp;
+                propertyGrid.Item = global;
+            }
+            else
+            {
+                // Nested objects are created so the property grid can edit them. Save also reads
+                // global.ILNPodmiotu.ILN, which would throw on null.
+                OrderSetingsGlobal temp = new OrderSetingsGlobal()
+                {
+                    ILNPodmiotu = new ILNPodmiotu(),
+                    ObslugaBledow = new Bledy(),
+                    ObslugaWczytania = new Wczytanie(),
+                    FormyPlatnosci = new FormyPlatnosci(),
+                    ObslugaWyszukiwania = new WyszukiwanieILN()
+                    {
+                        PoleWlasne = new UstawPoleWlasne()
+                    }
+                };
+                propertyGrid.Item = temp;
+                global = temp;
+            }
+        }
+        /// <summary>
+        /// Loads one customer's settings by id_usera. Every exception is swallowed, so the window
+        /// can open with default or partly set state.
+        /// </summary>
+        public Ustawienia(int idKlienta, string nazwa, string nip)
+        {
+            _idWybranegoKlienta = idKlienta;
+            _nazwa = nazwa;
+            _nip = nip;
+            try
+            {
+                InitializeComponent();
+                this.lokalnie = true;
+                string stan = "";
+                using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
+                {
+                    // Unlike the shared lookup, there is no Nazwa filter; any row for this
+                    // id_usera and application matches.
+                    string query = "SELECT Wartosc FROM [dbo].[__welrobex_Parametry] WHERE id_usera = @idUsera AND Aplikacja = @aplikacja";
+                    conn.Open();
+                    using (SqlCommand command = new SqlCommand(query, conn))
+                    {
+                        command.Parameters.AddWithValue("@idUsera", idKlienta);
+                        command.Parameters.AddWithValue("@aplikacja", Properties.Settings.Default.Nazwa);
+                        try
+                        {
+                            using (SqlDataReader reader = command.ExecuteReader())
+                            {
+                                if (reader.HasRows)
+                                {
+                                    while (reader.Read())
+                                    {
+                                        stan = reader["Wartosc"].ToString();
+                                    }
+                                }
+                            }
+                        }
+                        catch (SqlException e)
+                        {
+                            string blad = e.Message;
+                        }
+                    }
+                }
+                if (stan != "")
+                {
+                    OrderSetingsKlienta temp = JsonConvert.DeserializeObject<OrderSetingsKlienta>(Pomocne.Szyfrowanie.Deszyfrujv2(stan));
+                    local = null;
+                    local = temp;
+                    propertyGrid.Item = local;
+                    // The header names the customer only when saved settings were found.
+                    ustawieniaWindow.Header = "Ustawienia dla " + nazwa;
+                }
+                else
+                {
+                    OrderSetingsKlienta temp = new OrderSetingsKlienta()
+                    {
+                        TypDokumentu = NexoTypDokumentu.ZK,
+                        ObslugaDuplikatow = new Duplikaty(),
+                        ILN = new WyszukiwanieILN(),
+                        WyszukajTowarPo = NexoRozpoznajTowarPo.KodKreskowy,
+                        TypCeny = TypCeny.brak,
+                        CzyUstawiamyCeneZZamowienia = false,
+                        OrderNumber = new OrderNumber()
+                        {
+                            CzyNumerOryginalu = true
+                        },
+                        VendorOrderNumber = new VendorOrderNumber(),
+                        OrderDate = new OrderDate()
+                        {
+                            DataZamówienia = true
+                        },
+                        OrderTime = new UstawPoleWlasneiUwagi(),
+                        ExpectedDeliveryDate = new ObslugaDeliveryDate()
+                        {
+                            CzyUstawicTerminRealizacji = false
+                        },
+                        ExpectedDeliveryTime = new UstawPoleWlasne(),
+                        LatestDeliveryDate = new UstawPoleWlasne(),
+                        LatestDeliveryTime = new UstawPoleWlasne(),
+                        EarliestDeliveryDate = new UstawPoleWlasne(),
+                        EarliestDeliveryTime = new UstawPoleWlasne(),
+                        CollectionDate = new UstawPoleWlasne(),
+                        CollectionTime = new UstawPoleWlasne(),
+                        ContractNumber = new UstawPoleWlasne(),
+                        ContractDate = new UstawPoleWlasne(),
+                        DocumentExpirationDate = new UstawPoleWlasne(),
+                        PromotionReference = new UstawPoleWlasneiUwagi(),
+                        Remarks = new Remarks()
+                        {
+                            CzyPoleUwagi = true
+                        },                       
+                        Buyer = new Buyer(),
+                        Invoicee = new Invoicee(),
+                        DeliveryPoint = new DeliveryPoint(),
+                        OrderedBy = new OrderedBy(),
+                        Sender = new Sender(),
+                        Receiver = new Receiver(),
+                        BuyerItemCode = new UstawPoleWlasne(),
+                        SupplierItemCode = new UstawPoleWlasne()
+                    };
+                    // NIP is prefilled because saving per-customer settings refuses a null NIP.
+                    temp.NIP = nip;
+                    propertyGrid.Item = temp;
+                    local = temp;
+                }
+            }
+            catch (Exception e)
+            {
+                string blad = e.Message;
+
+            }
+        }
+        /// <summary>
+        /// Metoda zapisu ustawień
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btnSave_Click(object sender, RoutedEventArgs e)
+        {
+          
+            // Any exception reaching this catch is ignored and leaves the window open with nothing
+            // further saved.
+            try
+            {
+                if (!lokalnie)
+                {
+                    bool nPanel = false;
+
+                    // Only an empty order path blocks saving. An empty ILN with CzySprawdzacILN
+                    // set shows a warning, but the save still goes ahead.
+                    if (global.SciezkaZamowien == null || global.SciezkaZamowien == "")
+                    {
+                        MessageBox.Show("Pole ścieżki zamówień nie może być puste", "Komunikat", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        nPanel = true;
+                    }
+                    if (global.ILNPodmiotu.ILN == null || global.ILNPodmiotu.ILN == "")
+                    {
+                        if (global.ILNPodmiotu.CzySprawdzacILN)
+                        {
+                            MessageBox.Show("Pole ILN podmiotu nie może być puste", "Komunikat", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            
+                        }
+                    }
+                    
+                    if (!nPanel)
+                    {
+                        //dodanie i usunięcie programu do wczytywania zamówień z windows startup
+                        try
+                        {
+                            // The Run value lives under HKCU, so it affects only the current
+                            // Windows user. If the Run key cannot be opened, key is null and the
+                            // outer catch ends this block without touching the database.
+                            if (global.StartZWindows)
+                            {
+                                RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+                                try
+                                {
+                                    // The delete fails when the value does not exist yet; that
+                                    // failure is swallowed so the first enable still reaches
+                                    // SetValue.
+                                    key.DeleteValue("welrobex wczytywanie zamowien");
+                                }
+                                catch(Exception) { }
+                                // Stores the path of this assembly, so moving the program requires
+                                // saving again to update it.
+                                key.SetValue("welrobex wczytywanie zamowien", Assembly.GetExecutingAssembly().Location.ToString());
+                            }
+                            else
+                            {
+                                try
+                                {
+                                    RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+                                    key.DeleteValue("welrobex wczytywanie zamowien");
+                                }
+                                catch(Exception) { }
+                            }                           
+                        }
+                        catch (Exception ex)
+                        {
+                            string blad = ex.Message;
+                        }
+                        string stan = "";
+                        using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
+                        {
+                            string query = "SELECT id_parametru FROM [dbo].[__welrobex_Parametry] WHERE Aplikacja = @aplikacja AND Nazwa = 'OrderGlobalSetings' ";
+                            conn.Open();
+                            using (SqlCommand command = new SqlCommand(query, conn))
+                            {
+                                command.Parameters.AddWithValue("@aplikacja", Properties.Settings.Default.Nazwa);
+                                try
+                                {
+                                    using (SqlDataReader reader = command.ExecuteReader())
+                                    {
+                                        if (reader.HasRows)
+                                        {
+                                            while (reader.Read())
+                                            {
+                                                // id_parametru is read as text and validated before
+                                                // conversion below.
+                                                stan = reader["id_parametru"].ToString();   //id_parametru
+                                            }
+
+                                        }
+                                    }
+                                }
+                                catch (SqlException e1)
+                                {
+                                    string blad = e1.Message;
+                                }
+                            }
+                            string serializeGlobal = "";
+                            try
+                            {
+                                serializeGlobal = JsonConvert.SerializeObject(global);
+                            }
+                            catch (Exception ex)
+                            {
+                                string wynik = ex.ToString();
+                                MessageBox.Show("Wystąpił błąd podczas serializacji ustawień globalnych \"serializeGlobal\"");
+                                // Rethrowing reaches the method's empty outer catch, so the window
+                                // stays open and nothing is written.
+                                throw;
+                            }
+                            
+                            // Convert.ToInt32 is only reached for a non-empty, all-digit id. A
+                            // digit string too large for int still throws and lands in the empty
+                            // catch below. An empty result, including one caused by a failed
+                            // SELECT, takes the insert path and adds a new row.
+                            if (stan != "" && stan.All(char.IsDigit))
+                            {
+                                try
+                                {
+                                    int id = Convert.ToInt32(stan);
+                                    string serializeGlobalEndoded = Pomocne.Szyfrowanie.Szyfrujv2(serializeGlobal);
+                                    if (id > 0)
+                                    {
+                                        using (SqlCommand command = new SqlCommand())
+                                        {
+                                            command.Connection = conn;
+                                            command.CommandType = CommandType.Text;
+                                            command.CommandText = "UPDATE [dbo].[__welrobex_Parametry] SET Wartosc = @param1  WHERE id_parametru = @param2";
+                                            command.Parameters.AddWithValue("@param1", serializeGlobalEndoded);
+                                            command.Parameters.AddWithValue("@param2", id);
+                                            try
+                                            {
+                                                command.ExecuteNonQuery();
+                                            }
+                                            catch (SqlException ex)
+                                            {
+                                                string blad = ex.Message;
+                                            }
+                                            // The local copy is written even if the UPDATE threw,
+                                            // because the SqlException is swallowed above. The
+                                            // database and GlobalSettings can therefore differ.
+                                            Properties.Settings.Default.GlobalSettings = serializeGlobalEndoded;
+                                            Properties.Settings.Default.Save();
+                                        }
+                                    }
+                                }
+                                catch
+                                {
+                                    // ignored.
+                                }
+                            }
+                            else  // wstawienie nowego wpisu do bazy danych
+                            {
+                                string serializeGlobalEndoded = Pomocne.Szyfrowanie.Szyfrujv2(serializeGlobal);
+
+                                using (SqlCommand command = new SqlCommand())
+                                {
+                                    command.Connection = conn;
+                                    command.CommandType = CommandType.Text;
+                                    command.CommandText = @"INSERT INTO [__welrobex_Parametry] ([id_usera] ,[Aplikacja] ,[UserName],[Nazwa],[Wartosc]) 
+                                                VALUES(@param1,@param2,@param3,@param4,@param5)";
+                                    // The SELECTs find this row by Aplikacja and Nazwa =
+                                    // 'OrderGlobalSetings'. A later lookup only finds it while
+                                    // Settings.Nazwa equals the Aplikacja literal written here.
+                                    command.Parameters.AddWithValue("@param1", 1);
+                                    command.Parameters.AddWithValue("@param2", "i-OrderFromEDI nexo");
+                                    command.Parameters.AddWithValue("@param3", "admin");
+                                    command.Parameters.AddWithValue("@param4", "OrderGlobalSetings");
+                                    command.Parameters.AddWithValue("@param5", serializeGlobalEndoded);
+                                    try
+                                    {
+                                        command.ExecuteNonQuery();
+                                    }
+                                    catch (SqlException ex)
+                                    {
+                                        string blad = ex.Message;
+                                    }
+                                    Properties.Settings.Default.GlobalSettings = serializeGlobalEndoded;
+                                    Properties.Settings.Default.Save();
+                                }
+                            }
+                        }
+                        // Reached even when the UPDATE or INSERT failed, since SQL errors are
+                        // swallowed.
+                        ustawieniaWindow.Close();
+                    }
+                }
+                else // ustawinia lokalne dla poszczególnego klienta
+                {
+                    // Only null blocks the save; an empty NIP passes. The per-customer constructor
+                    // always sets NIP on new settings.
+                    if (local.NIP == null)
+                    {
+                        MessageBox.Show("Pole NIP nie może być puste", "Komunikat", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    }
+                    else
+                    {
+                        // Encrypted once, before the lookup, and used by both UPDATE and INSERT.
+                        // The per-customer path never writes GlobalSettings.
+                        string serializeLocal = Pomocne.Szyfrowanie.Szyfrujv2(JsonConvert.SerializeObject(local));
+
+                        string stan = "";
+                        using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
+                        {
+                            string query = "SELECT id_parametru FROM [dbo].[__welrobex_Parametry] WHERE Aplikacja = @aplikacja AND id_usera = @idUsera ";
+                            conn.Open();
+                            using (SqlCommand command = new SqlCommand(query, conn))
+                            {
+                                command.Parameters.AddWithValue("@aplikacja", Properties.Settings.Default.Nazwa);
+                                command.Parameters.AddWithValue("@idUsera", _idWybranegoKlienta);
+                                try
+                                {
+                                    using (SqlDataReader reader = command.ExecuteReader())
+                                    {
+                                        if (reader.HasRows)
+                                        {
+                                            while (reader.Read())
+                                            {
+                                                stan = reader["id_parametru"].ToString();   //id_parametru
+                                            }
+
+                                        }
+                                    }
+                                }
+                                catch (SqlException e1)
+                                {
+                                    string blad = e1.Message;
+                                }
+                            }
+
+                            // Same rule as the shared path: a non-empty, all-digit id updates that
+                            // row, anything else inserts.
+                            if (stan != "" && Enumerable.All(stan, char.IsDigit))
+                            {
+                                try
+                                {
+                                    int id = Convert.ToInt32(stan);
+                                    if (id > 0)
+                                    {
+                                        using (SqlCommand command = new SqlCommand())
+                                        {
+                                            command.Connection = conn;
+                                            command.CommandType = CommandType.Text;
+                                            command.CommandText = "UPDATE [dbo].[__welrobex_Parametry] SET Wartosc = @param1  WHERE id_parametru = @param2";
+                                            command.Parameters.AddWithValue("@param1", serializeLocal);
+                                            command.Parameters.AddWithValue("@param2", id);
+                                            try
+                                            {
+                                                command.ExecuteNonQuery();
+                                            }
+                                            catch (SqlException ex)
+                                            {
+                                                string s = ex.Message;
+                                            }
+                                        }
+                                    }
+                                }
+                                catch { }
+                            }                            
+                            else    // wstawienie nowego wpisu do bazy danych
+                            {
+                                using (SqlCommand command = new SqlCommand())
+                                {
+                                    command.Connection = conn;
+                                    command.CommandType = CommandType.Text;
+                                    command.CommandText = @"INSERT INTO [__welrobex_Parametry] ([id_usera] ,[Aplikacja] ,[UserName],[Nazwa],[Wartosc]) 
+                                                VALUES(@param1,@param2,@param3,@param4,@param5)";
+
+                                    // Nazwa and UserName columns get the values passed to the
+                                    // constructor, not those edited in the grid.
+                                    command.Parameters.AddWithValue("@param1", _idWybranegoKlienta);
+                                    command.Parameters.AddWithValue("@param2", Properties.Settings.Default.Nazwa);
+                                    command.Parameters.AddWithValue("@param3", _nazwa);
+                                    command.Parameters.AddWithValue("@param4", _nip);
+                                    command.Parameters.AddWithValue("@param5", serializeLocal);
+                                    try
+                                    {
+                                        command.ExecuteNonQuery();
+                                        // A LocalSettings value longer than one character is
+                                        // treated as an encrypted JSON list of LocalMenu and
+                                        // extended. Anything shorter starts a new one-item list.
+                                        // This runs only after ExecuteNonQuery succeeded, and only
+                                        // on insert, so an update never adds a menu entry.
+                                        if (Properties.Settings.Default.LocalSettings.Length > 1)  // dodanie nowego klienta do listy konfigurowalnych
+                                        {
+                                            List<LocalMenu> menu = JsonConvert.DeserializeObject<List<LocalMenu>>(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.LocalSettings));
+                                            menu.Add(new LocalMenu() { IDusera = this._idWybranegoKlienta, Nazwa = this._nazwa, NIP = this._nip });
+                                            string serializedLocal = JsonConvert.SerializeObject(menu);                                           
+                                            Properties.Settings.Default.LocalSettings = Pomocne.Szyfrowanie.Szyfrujv2(serializedLocal);
+                                            Properties.Settings.Default.Save();
+                                        }
+                                        else
+                                        {
+                                            string serializedLocal = JsonConvert.SerializeObject(new List<LocalMenu>() { new LocalMenu() { IDusera = this._idWybranegoKlienta, Nazwa = this._nazwa, NIP = this._nip } });                                           
+                                            Properties.Settings.Default.LocalSettings = Pomocne.Szyfrowanie.Szyfrujv2(serializedLocal);
+                                            Properties.Settings.Default.Save();
+                                        }
+                                    }
+                                    catch (SqlException ex)
+                                    {
+                                        string s = ex.Message;
+                                    }
+                                }
+                            }
+                        }
+                        // Closes after the database step regardless of SQL errors.
+                        ustawieniaWindow.Close();
+                    }
+                }
+            }
+            catch
+            {
+            }
+           
+        }  
+        /// <summary>
+        /// Metoda usuwania  ustawień
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btnDelete_Click(object sender, RoutedEventArgs e)
+        {
+            
+            // Any exception not caught inside ends the handler silently and leaves the window
+            // open.
+            try
+            {
+                if (!lokalnie)
+                {
+                    string stan = "";
+                    using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
+                    {
+                        string query = "SELECT id_parametru FROM [dbo].[__welrobex_Parametry] WHERE Aplikacja = @aplikacja AND Nazwa = 'OrderGlobalSetings' ";
+                        conn.Open();
+                        using (SqlCommand command = new SqlCommand(query, conn))
+                        {
+                            command.Parameters.AddWithValue("@aplikacja", Properties.Settings.Default.Nazwa);
+                            try
+                            {
+                                using (SqlDataReader reader = command.ExecuteReader())
+                                {
+                                    if (reader.HasRows)
+                                    {
+                                        while (reader.Read())
+                                        {
+                                            stan = reader["id_parametru"].ToString();   //id_parametru
+                                        }
+
+                                    }
+                                }
+                            }
+                            catch (SqlException e1)
+                            {
+                                string blad = e1.Message;
+                            }
+                        }
+                        string serializeGlobal = JsonConvert.SerializeObject(global);
+                        if (stan != "" && stan.All(char.IsDigit))
+                        {
+                            try
+                            {
+                                int id = Convert.ToInt32(stan);
+                                if (id > 0)
+                                {
+                                    using (SqlCommand command = new SqlCommand())
+                                    {
+                                        command.Connection = conn;
+                                        command.CommandType = CommandType.Text;
+                                        command.CommandText = "DELETE [dbo].[__welrobex_Parametry] WHERE id_parametru = @param1";
+                                        command.Parameters.AddWithValue("@param1", id);
+                                        try
+                                        {
+                                            command.ExecuteNonQuery();
+                                        }
+                                        catch (SqlException ex)
+                                        {
+                                            string blad = ex.Message;
+                                        }
+                                        // The string "0" is what GlobalSettings holds after a
+                                        // delete, not an empty string.
+                                        Properties.Settings.Default.GlobalSettings = "0";
+                                        Properties.Settings.Default.Save();
+                                    }
+                                }
+                            }
+                            catch
+                            {
+                                // ignored.
+                            }
+                        }
+                        // Closes whether or not a row was found or deleted. Errors before this
+                        // point are swallowed and leave the window open.
+                        ustawieniaWindow.Close();
+                    }
+                }
+                else
+                {
+                    // Deleting needs a NIP because the customer is looked up by it.
+                    if (local.NIP == null)
+                    {
+                        RadWindow.Alert(new DialogParameters { Content = "Pole NIP nie może być puste"});
+                    }
+                    else
+                    {
+                        // The row to delete is found through the contractor matched on the NIP now
+                        // in the grid. It does not use _idWybranegoKlienta, so editing NIP before
+                        // deleting changes which customer's row is removed.
+                        Podmiot kontrahenci = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(local.NIP, NexoRozpoznajKontrahentaPo.NIP);
+                        if (kontrahenci.NIP != null)
+                        {
+                            int IDuser = kontrahenci.Id;
+                            string nazwa = kontrahenci.NazwaSkrocona;
+                            string nip2 = kontrahenci.NIP;
+                            string stan = "";
+                            using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
+                            {
+                                string query = "SELECT id_parametru FROM [dbo].[__welrobex_Parametry] WHERE Aplikacja = @aplikacja AND id_usera = @idUsera ";
+                                conn.Open();
+                                using (SqlCommand command = new SqlCommand(query, conn))
+                                {
+                                    command.Parameters.AddWithValue("@aplikacja", Properties.Settings.Default.Nazwa);
+                                    command.Parameters.AddWithValue("@idUsera", IDuser);
+                                    try
+                                    {
+                                        using (SqlDataReader reader = command.ExecuteReader())
+                                        {
+                                            if (reader.HasRows)
+                                            {
+                                                while (reader.Read())
+                                                {
+                                                    stan = reader["id_parametru"].ToString();   //id_parametru
+                                                }
+
+                                            }
+                                        }
+                                    }
+                                    catch (SqlException e1)
+                                    {
+                                        string blad = e1.Message;
+                                    }
+                                }
+                                // Only the database row is removed; LocalSettings is not changed
+                                // here.
+                                if (stan != "" && stan.All(char.IsDigit))
+                                {
+                                    try
+                                    {
+                                        int id = Convert.ToInt32(stan);
+                                        if (id > 0)
+                                        {
+                                            using (SqlCommand command = new SqlCommand())
+                                            {
+                                                command.Connection = conn;
+                                                command.CommandType = CommandType.Text;
+                                                command.CommandText = "DELETE [dbo].[__welrobex_Parametry] WHERE id_parametru = @param1";
+                                                command.Parameters.AddWithValue("@param1", id);
+                                                try
+                                                {
+                                                    command.ExecuteNonQuery();
+                                                }
+                                                catch (SqlException ex)
+                                                {
+                                                    string blad = ex.Message;
+                                                }
+                                            }
+                                        }
+                                    }
+                                    catch
+                                    {
+                                        // ignored.
+                                    }
+                                }
+                                ustawieniaWindow.Close();
+                            }
+                        }
+                        else
+                        {
+                            RadWindow.Alert(new DialogParameters { Content = string.Format("Klient o numerze NIP: " + local.ILN.PoleWlasne + "\n Nie istenieje"), Header = "Sprawdź NIP" });
+                        }
+                    }
+                }
+            }
+            catch { }
+           
+        }
+    }
+}
