@@ -8,7 +8,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Xml;
 using Pomocne;
-using PomocneECOD.OrderClass;
+using static PomocneECOD.OrderClass;
 using PomocneECOD.OrderGlobals;
 using InsERT.Moria.ModelDanych;
 using PomocneECOD.OrdersKlienta;
@@ -125,7 +125,7 @@ namespace i_OrderFromEDI_nexo
               using (SqlConnection conn = new SqlConnection(Szyfrowanie.Deszyfrujv2(global::i_OrderFromEDI_nexo.Properties.Settings.Default.Conn)))
               {
 
-                string query = "SELECT Wartosc FROM [dbo].[__i-sys_Parametry] WHERE id_usera = @idUsera AND Aplikacja = @aplikacja";
+                string query = "SELECT Wartosc FROM [dbo].[__welrobex_Parametry] WHERE id_usera = @idUsera AND Aplikacja = @aplikacja";
 
                 conn.Open();
                 using (SqlCommand command = new SqlCommand(query, conn))

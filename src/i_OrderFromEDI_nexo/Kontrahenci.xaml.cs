@@ -1,5 +1,5 @@
 using InsERT.Moria.ModelDanych;
-using NexoHelperClass.Core.NexoHelperClass;
+using static NexoHelperClass.Core.NexoHelperClass;
 using System;
 using System.Collections.Generic;
 using System.Linq;

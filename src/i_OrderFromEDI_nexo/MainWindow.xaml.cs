@@ -5,7 +5,7 @@ using InsERT.Mox.EntityFrameworkSupport;
 using Newtonsoft.Json;
 using NexoHelperClass.Core;
 using Pomocne;
-using PomocneECOD.OrderClass;
+using static PomocneECOD.OrderClass;
 using PomocneECOD.OrderGlobals;
 using System;
 using System.Collections.Generic;
@@ -87,6 +87,8 @@ namespace i_OrderFromEDI_nexo
                 OrderSetingsGlobal parametr = PobierzUstawieniaGlobalne();
 
                 ladujTheme();
+                ladujUstawieniaLokalne();
+                JsonConvert.DeserializeObject<List<LocalMenu>>(Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.LocalSettings))?.ForEach(x => radUstawieniaLokalne.Items.Add(x.Nazwa));
                 ZablokujOdblokujElementy(false);
                 // Licensing is checked only with the Binaria flag set, Conn and Zrodlo longer than
                 // one character, and global settings resolved. Otherwise Połącz is disabled.
@@ -783,13 +785,13 @@ namespace i_OrderFromEDI_nexo
                                                 File.Move(path, Properties.Settings.Default.Zrodlo + "\\" + nazwa);
                                                 zakonczono = true;
                                             }
-                                            // This type 0 "Poprawnie…" entry is what
-                                            // SprawdzIleZostalo counts. In demo mode it is written
-                                            // even when CzyPisacDoLogi is off.
-                                            if (PobierzUstawieniaGlobalne().ObslugaBledow.CzyPisacDoLogi || czyDemo)
-                                            {
-                                                ZapiszLogi(0, "Poprawnie wczytane zamowienie: " + OC.OrderHeader.OrderNumber + " z pliku " + ListaPlikow[i].ToString(), (OperacjeNexo.listaBledow != null ? KonwertujZListyNaString(OperacjeNexo.listaBledow) : "") + " " + (OperacjeNexo.listaBledowPozycji != null ? KonwertujZListyNaString(OperacjeNexo.listaBledowPozycji) : ""), 10000);
-                                            }
+                                        }
+                                        // This type 0 "Poprawnie…" entry is what
+                                        // SprawdzIleZostalo counts. In demo mode it is written
+                                        // even when CzyPisacDoLogi is off.
+                                        if (PobierzUstawieniaGlobalne().ObslugaBledow.CzyPisacDoLogi || czyDemo)
+                                        {
+                                            ZapiszLogi(0, "Poprawnie wczytane zamowienie: " + OC.OrderHeader.OrderNumber + " z pliku " + ListaPlikow[i].ToString(), (OperacjeNexo.listaBledow != null ? KonwertujZListyNaString(OperacjeNexo.listaBledow) : "") + " " + (OperacjeNexo.listaBledowPozycji != null ? KonwertujZListyNaString(OperacjeNexo.listaBledowPozycji) : ""), 10000);
                                         }
                                     }
                                     else
@@ -1153,10 +1155,11 @@ namespace i_OrderFromEDI_nexo
                     string nazwa = klikMenu.Header.ToString();
                     if (nazwa != "Dodaj nowy")
                     {
-                        int result = JsonConvert.DeserializeObject<List<LocalMenu>>(Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.LocalSettings)).Where(x => x.Nazwa == nazwa).Select(x => x.IDusera).FirstOrDefault();
+                        List<LocalMenu> lokalne = JsonConvert.DeserializeObject<List<LocalMenu>>(Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.LocalSettings));
+                        int result = lokalne.Where(x => x.Nazwa == nazwa).Select(x => x.IDusera).FirstOrDefault();
                         if (result > 0)
                         {
-                            Ustawienia ustaw = new Ustawienia(result, nazwa);
+                            Ustawienia ustaw = new Ustawienia(result, nazwa, lokalne.Where(x => x.Nazwa == nazwa).Select(x => x.NIP).FirstOrDefault());
                             ustaw.Owner = Application.Current.MainWindow;
                             ustaw.ShowDialog();
 
@@ -1453,7 +1456,7 @@ namespace i_OrderFromEDI_nexo
             {
                 if (Properties.Settings.Default.Conn.Length > 0)
                 {
-                    UstawieniaKlienta ustaw = new UstawieniaKlienta();
+                    Kontrahenci ustaw = new Kontrahenci();
                     ustaw.Owner = Application.Current.MainWindow;
                     ustaw.ShowDialog();
                 }

@@ -1309,13 +1309,13 @@ namespace i_OrderFromEDI_nexo
                                                         
                                                         if(ZnajdijkaMiejsceDostawyPo.ToLower() == "nip" && orderParties.DeliveryPoint.TaxID != null && orderParties.DeliveryPoint.Name != null)
                                                         {
-                                                            MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.ILN, orderParties.DeliveryPoint.Name, NexoRozpoznajKontrahentaPo.NIP_I_Nazwa_Skrocona);
+                                                            MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.TaxID, orderParties.DeliveryPoint.Name, NexoRozpoznajKontrahentaPo.NIP_I_Nazwa_Skrocona);
                                                         }
                                                     }
                                                     //kontrola NIP-po bez ILI
                                                     if (MiejsceDostawy == null)
                                                     {
-                                                        MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.ILN, orderParties.DeliveryPoint.Name, NexoRozpoznajKontrahentaPo.NIP_I_Nazwa_Skrocona);
+                                                        MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.TaxID, orderParties.DeliveryPoint.Name, NexoRozpoznajKontrahentaPo.NIP_I_Nazwa_Skrocona);
                                                     }
 
 
@@ -1400,7 +1400,7 @@ namespace i_OrderFromEDI_nexo
                                             // section's own try, so a null value there throws into
                                             // the general party catch. That catch also ends the
                                             // Sender and Receiver sections.
-                                            if (orderParties.OrderedBy != null && localSettings.OrderedBy.UstawienieNaDokumencie != NexoUstawNaDokumencie.brak)
+                                            if (orderParties.OrderedBy != null && localSettings.OrderedBy.UstawienieNaDokumencie != NexoKontrahentaNaDokumencie.brak)
                                             {
                                                 try
                                                 {
@@ -1462,7 +1462,7 @@ namespace i_OrderFromEDI_nexo
                                                     }
                                                 }
 
-                                                if (orderParties.Sender != null && localSettings.Sender.UstawienieNaDokumencie != NexoUstawNaDokumencie.brak)
+                                                if (orderParties.Sender != null && localSettings.Sender.UstawienieNaDokumencie != NexoKontrahentaNaDokumencie.brak)
                                                 {
                                                     try
                                                     {
@@ -1512,7 +1512,7 @@ namespace i_OrderFromEDI_nexo
                                             // Same lookup chain and role rule as the other
                                             // parties. The section is skipped when the Receiver
                                             // setting is brak.
-                                            if (orderParties.Receiver != null && localSettings.Receiver.UstawienieNaDokumencie != NexoUstawNaDokumencie.brak)
+                                            if (orderParties.Receiver != null && localSettings.Receiver.UstawienieNaDokumencie != NexoKontrahentaNaDokumencie.brak)
                                             {
                                                 try
                                                 {
@@ -2607,7 +2607,7 @@ namespace i_OrderFromEDI_nexo
                                         }
                                         #endregion
                                         #region OrderParties.OrderedBy
-                                        if (orderParties.OrderedBy != null && localSettings.OrderedBy.UstawienieNaDokumencie != NexoUstawNaDokumencie.brak)
+                                        if (orderParties.OrderedBy != null && localSettings.OrderedBy.UstawienieNaDokumencie != NexoKontrahentaNaDokumencie.brak)
                                         {
                                             try
                                             {
@@ -2665,7 +2665,7 @@ namespace i_OrderFromEDI_nexo
                                                 }
                                             }
 
-                                            if (orderParties.Sender != null && localSettings.Sender.UstawienieNaDokumencie != NexoUstawNaDokumencie.brak)
+                                            if (orderParties.Sender != null && localSettings.Sender.UstawienieNaDokumencie != NexoKontrahentaNaDokumencie.brak)
                                             {
                                                 try
                                                 {
@@ -2713,7 +2713,7 @@ namespace i_OrderFromEDI_nexo
                                         }
                                         #endregion
                                         #region OrderParties.Receiver
-                                        if (orderParties.Receiver != null && localSettings.Receiver.UstawienieNaDokumencie != NexoUstawNaDokumencie.brak)
+                                        if (orderParties.Receiver != null && localSettings.Receiver.UstawienieNaDokumencie != NexoKontrahentaNaDokumencie.brak)
                                         {
                                             try
                                             {
@@ -3248,7 +3248,7 @@ namespace i_OrderFromEDI_nexo
                                     }
                                     #endregion
                                     #region OrderParties.OrderedBy
-                                    if (orderParties.OrderedBy != null && localSettings.OrderedBy.UstawienieNaDokumencie != NexoUstawNaDokumencie.brak)
+                                    if (orderParties.OrderedBy != null && localSettings.OrderedBy.UstawienieNaDokumencie != NexoKontrahentaNaDokumencie.brak)
                                     {
                                         try
                                         {
@@ -3302,7 +3302,7 @@ namespace i_OrderFromEDI_nexo
                                             }
                                         }
 
-                                        if (orderParties.Sender != null && localSettings.Sender.UstawienieNaDokumencie != NexoUstawNaDokumencie.brak)
+                                        if (orderParties.Sender != null && localSettings.Sender.UstawienieNaDokumencie != NexoKontrahentaNaDokumencie.brak)
                                         {
                                             try
                                             {
@@ -3344,7 +3344,7 @@ namespace i_OrderFromEDI_nexo
                                     }
                                     #endregion
                                     #region OrderParties.Receiver
-                                    if (orderParties.Receiver != null && localSettings.Receiver.UstawienieNaDokumencie != NexoUstawNaDokumencie.brak)
+                                    if (orderParties.Receiver != null && localSettings.Receiver.UstawienieNaDokumencie != NexoKontrahentaNaDokumencie.brak)
                                     {
                                         try
                                         {
@@ -3464,6 +3464,7 @@ namespace i_OrderFromEDI_nexo
 
                         for (int i = 0; i < listaPozycji.Count; ++i)
                         {
+                            _asortyment = null;
 
                             try
                             {

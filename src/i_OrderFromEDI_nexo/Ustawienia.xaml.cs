@@ -86,11 +86,11 @@ namespace i_OrderFromEDI_nexo
                 // global.ILNPodmiotu.ILN, which would throw on null.
                 OrderSetingsGlobal temp = new OrderSetingsGlobal()
                 {
-                    ILNPodmiotu = new ILNPodmiotu(),
-                    ObslugaBledow = new Bledy(),
+                    ILNPodmiotu = new PomocneECOD.OrderGlobals.ILNPodmiotu(),
+                    ObslugaBledow = new PomocneECOD.OrderGlobals.Bledy(),
                     ObslugaWczytania = new Wczytanie(),
                     FormyPlatnosci = new FormyPlatnosci(),
-                    ObslugaWyszukiwania = new WyszukiwanieILN()
+                    ObslugaWyszukiwania = new PomocneECOD.OrderGlobals.WyszukiwanieILN()
                     {
                         PoleWlasne = new UstawPoleWlasne()
                     }
@@ -157,7 +157,7 @@ namespace i_OrderFromEDI_nexo
                     {
                         TypDokumentu = NexoTypDokumentu.ZK,
                         ObslugaDuplikatow = new Duplikaty(),
-                        ILN = new WyszukiwanieILN(),
+                        ILN = new PomocneECOD.OrdersKlienta.WyszukiwanieILN(),
                         WyszukajTowarPo = NexoRozpoznajTowarPo.KodKreskowy,
                         TypCeny = TypCeny.brak,
                         CzyUstawiamyCeneZZamowienia = false,
@@ -689,7 +689,7 @@ namespace i_OrderFromEDI_nexo
                         }
                         else
                         {
-                            RadWindow.Alert(new DialogParameters { Content = string.Format("Klient o numerze NIP: " + local.ILN.PoleWlasne + "\n Nie istenieje"), Header = "Sprawdź NIP" });
+                            RadWindow.Alert(new DialogParameters { Content = string.Format("Klient o numerze NIP: " + local.NIP + "\n Nie istenieje"), Header = "Sprawdź NIP" });
                         }
                     }
                 }
