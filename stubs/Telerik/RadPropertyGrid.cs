@@ -1,6 +1,5 @@
 // Zastępnik (stand-in) biblioteki Telerik UI for WPF: prosty RadPropertyGrid budowany w kodzie.
 using System;
-using System.Collections;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Reflection;
@@ -16,7 +15,6 @@ namespace Telerik.Windows.Controls
     /// </summary>
     public class RadPropertyGrid : ContentControl
     {
-        private const int MaksGlebokosc = 8;
         private object item;
 
         public object Item
@@ -26,7 +24,7 @@ namespace Telerik.Windows.Controls
             {
                 item = value;
                 if (value == null) { Content = null; return; }
-                StackPanel panel = ZbudujPanel(value, 0);
+                StackPanel panel = ZbudujPanel(value);
                 Grid.SetIsSharedSizeScope(panel, true);
                 Content = new ScrollViewer
                 {
@@ -37,7 +35,7 @@ namespace Telerik.Windows.Controls
             }
         }
 
-        private static StackPanel ZbudujPanel(object obiekt, int glebokosc)
+        private static StackPanel ZbudujPanel(object obiekt)
         {
             StackPanel panel = new StackPanel { Margin = new Thickness(4) };
             var wlasciwosci = obiekt.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
@@ -57,7 +55,7 @@ namespace Telerik.Windows.Controls
                     edytor = Powiaz(new ComboBox { ItemsSource = Enum.GetValues(typ) }, ComboBox.SelectedItemProperty, obiekt, p);
                 else if (typ == typeof(string) || typ.IsValueType)
                     edytor = Powiaz(new TextBox(), TextBox.TextProperty, obiekt, p);
-                else if (glebokosc < MaksGlebokosc && !typeof(IEnumerable).IsAssignableFrom(typ))
+                else
                 {
                     object zagniezdzony = p.GetValue(obiekt);
                     if (zagniezdzony == null && !typ.IsAbstract && typ.GetConstructor(Type.EmptyTypes) != null)
@@ -66,7 +64,7 @@ namespace Telerik.Windows.Controls
                         p.SetValue(obiekt, zagniezdzony);
                     }
                     if (zagniezdzony != null)
-                        panel.Children.Add(new GroupBox { Header = nazwa, Margin = new Thickness(0, 4, 0, 4), Content = ZbudujPanel(zagniezdzony, glebokosc + 1) });
+                        panel.Children.Add(new GroupBox { Header = nazwa, Margin = new Thickness(0, 4, 0, 4), Content = ZbudujPanel(zagniezdzony) });
                     continue;
                 }
                 if (edytor == null) continue;

@@ -12,14 +12,6 @@ namespace DlaNexo_WPF.Views
     /// </summary>
     public class LicencjaDla : Window
     {
-        private readonly TextBlock txtZapytanie = new TextBlock { TextWrapping = TextWrapping.Wrap };
-        private readonly TextBlock txtOdpowiedz = new TextBlock { TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 10, 0, 0) };
-        private string nrLicencji = "";
-        private string program = "";
-        private string wersja = "";
-        private string klient = "";
-        private string nip = "";
-
         public LicencjaDla()
         {
             Title = "Pobieranie licencji";
@@ -28,6 +20,8 @@ namespace DlaNexo_WPF.Views
             ResizeMode = ResizeMode.NoResize;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
+            TextBlock txtZapytanie = new TextBlock { TextWrapping = TextWrapping.Wrap };
+            TextBlock txtOdpowiedz = new TextBlock { TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 10, 0, 0) };
             Button btnZamknij = new Button
             {
                 Content = "Zamknij",
@@ -44,38 +38,26 @@ namespace DlaNexo_WPF.Views
             panel.Children.Add(btnZamknij);
             Content = panel;
 
-            OdswiezOpis();
+            // Opis zapytania powstaje przy pokazaniu okna, gdy właściwości są już ustawione.
+            Loaded += (s, e) =>
+            {
+                txtZapytanie.Text = "Zapytanie do serwera licencji:\n"
+                    + "Program: " + Program + "\n"
+                    + "Wersja: " + Wersja + "\n"
+                    + "Klient: " + Klient + "\n"
+                    + "NIP: " + NIP + "\n"
+                    + "Numer licencji: " + NrLicencji;
+                txtOdpowiedz.Text = string.IsNullOrWhiteSpace(NIP)
+                    ? "Serwer licencji odmówił: nie podano NIP firmy."
+                    : "Serwer licencji odmówił: brak licencji dla tego NIP.";
+            };
         }
 
-        public string NrLicencji
-        {
-            get { return nrLicencji; }
-            set { nrLicencji = value ?? ""; OdswiezOpis(); }
-        }
-
-        public string Program
-        {
-            get { return program; }
-            set { program = value ?? ""; OdswiezOpis(); }
-        }
-
-        public string Wersja
-        {
-            get { return wersja; }
-            set { wersja = value ?? ""; OdswiezOpis(); }
-        }
-
-        public string Klient
-        {
-            get { return klient; }
-            set { klient = value ?? ""; OdswiezOpis(); }
-        }
-
-        public string NIP
-        {
-            get { return nip; }
-            set { nip = value ?? ""; OdswiezOpis(); }
-        }
+        public string NrLicencji { get; set; }
+        public string Program { get; set; }
+        public string Wersja { get; set; }
+        public string Klient { get; set; }
+        public string NIP { get; set; }
 
         /// <summary>
         /// Pobrana licencja. Serwer zawsze odmawia, więc zawsze null.
@@ -103,19 +85,6 @@ namespace DlaNexo_WPF.Views
         public string DaneDystrybutora
         {
             get { return ""; }
-        }
-
-        private void OdswiezOpis()
-        {
-            txtZapytanie.Text = "Zapytanie do serwera licencji:\n"
-                + "Program: " + program + "\n"
-                + "Wersja: " + wersja + "\n"
-                + "Klient: " + klient + "\n"
-                + "NIP: " + nip + "\n"
-                + "Numer licencji: " + nrLicencji;
-            txtOdpowiedz.Text = nip.Trim().Length == 0
-                ? "Serwer licencji odmówił: nie podano NIP firmy."
-                : "Serwer licencji odmówił: brak licencji dla tego NIP.";
         }
     }
 }

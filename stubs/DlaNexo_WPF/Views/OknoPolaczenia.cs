@@ -26,10 +26,6 @@ namespace DlaNexo_WPF.Views
         private readonly PasswordBox pwdHasloOperatora = new PasswordBox();
         private readonly Grid siatka = new Grid { Margin = new Thickness(10) };
 
-        private string zaszyfrowanePolaczenie = "";
-        private string zaszyfrowanyUzytkownik = "";
-        private bool zatwierdzono;
-
         protected OknoPolaczenia(string tytul)
         {
             Title = tytul;
@@ -77,26 +73,17 @@ namespace DlaNexo_WPF.Views
         /// <summary>
         /// Zaszyfrowany łańcuch połączenia zbudowany po OK; "" wcześniej.
         /// </summary>
-        protected string ZaszyfrowanePolaczenie
-        {
-            get { return zaszyfrowanePolaczenie; }
-        }
+        protected string ZaszyfrowanePolaczenie { get; private set; } = "";
 
         /// <summary>
         /// Zaszyfrowany łańcuch "id|nazwa|hasło" operatora zbudowany po OK; "" wcześniej.
         /// </summary>
-        protected string ZaszyfrowanyUzytkownik
-        {
-            get { return zaszyfrowanyUzytkownik; }
-        }
+        protected string ZaszyfrowanyUzytkownik { get; private set; } = "";
 
         /// <summary>
         /// True, gdy okno zamknięto przyciskiem OK z poprawnymi danymi.
         /// </summary>
-        protected bool Zatwierdzono
-        {
-            get { return zatwierdzono; }
-        }
+        protected bool Zatwierdzono { get; private set; }
 
         /// <summary>
         /// Wypełnia pola serwera z ODSZYFROWANEGO łańcucha połączenia; pusty lub błędny
@@ -189,22 +176,9 @@ namespace DlaNexo_WPF.Views
             {
                 blad = "Podaj nazwę bazy danych.";
             }
-            else if (!logowanieWindows && uzytkownikSql.Length == 0)
-            {
-                blad = "Podaj użytkownika SQL albo zaznacz logowanie Windows.";
-            }
-            else if (ZawieraZnak(serwer, ";=") || ZawieraZnak(baza, ";=")
-                || (!logowanieWindows && (ZawieraZnak(uzytkownikSql, ";=") || ZawieraZnak(hasloSql, ";="))))
-            {
-                blad = "Serwer, baza, użytkownik i hasło SQL nie mogą zawierać znaków ';' ani '='.";
-            }
             else if (!idPoprawne)
             {
                 blad = "Id operatora musi być liczbą całkowitą.";
-            }
-            else if (ZawieraZnak(nazwaOperatora, "|") || ZawieraZnak(hasloOperatora, "|"))
-            {
-                blad = "Nazwa i hasło operatora nie mogą zawierać znaku '|'.";
             }
 
             if (blad != null)
@@ -213,30 +187,15 @@ namespace DlaNexo_WPF.Views
                 return;
             }
 
-            zaszyfrowanePolaczenie = Szyfrowanie.Szyfrujv2(ZbudujPolaczenie(logowanieWindows, serwer, baza, uzytkownikSql, hasloSql));
-            zaszyfrowanyUzytkownik = Szyfrowanie.Szyfrujv2(ZbudujUzytkownika(idOperatora, nazwaOperatora, hasloOperatora));
-            zatwierdzono = true;
-            Zakoncz(true);
+            ZaszyfrowanePolaczenie = Szyfrowanie.Szyfrujv2(ZbudujPolaczenie(logowanieWindows, serwer, baza, uzytkownikSql, hasloSql));
+            ZaszyfrowanyUzytkownik = Szyfrowanie.Szyfrujv2(ZbudujUzytkownika(idOperatora, nazwaOperatora, hasloOperatora));
+            Zatwierdzono = true;
+            DialogResult = true;
         }
 
         private void Anuluj_Click(object sender, RoutedEventArgs e)
         {
-            Zakoncz(false);
-        }
-
-        /// <summary>
-        /// Ustawia DialogResult (co zamyka okno modalne); okno otwarte przez Show() po prostu zamyka.
-        /// </summary>
-        private void Zakoncz(bool wynik)
-        {
-            try
-            {
-                DialogResult = wynik;
-            }
-            catch (InvalidOperationException)
-            {
-                Close();
-            }
+            DialogResult = false;
         }
 
         private void UstawPolaSql()
@@ -244,11 +203,6 @@ namespace DlaNexo_WPF.Views
             bool sql = chkLogowanieWindows.IsChecked != true;
             txtUzytkownikSql.IsEnabled = sql;
             pwdHasloSql.IsEnabled = sql;
-        }
-
-        private static bool ZawieraZnak(string tekst, string znaki)
-        {
-            return tekst.IndexOfAny(znaki.ToCharArray()) >= 0;
         }
 
         private void DodajNaglowek(string tekst)
