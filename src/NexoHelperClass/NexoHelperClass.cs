@@ -8,13 +8,13 @@ using PomocneECOD.OrdersKlienta;
 namespace NexoHelperClass.Core
 {
     /// <summary>
-    /// Połączenie ze Sferą i wyszukiwanie kontrahentów, asortymentu i sposobów dostawy.
-    /// Wszystkie wyszukiwania zwracają pierwszy pasujący obiekt.
+    /// Connection to the Sfera and lookup of clients, products and delivery methods.
+    /// Every lookup returns the first matching object.
     /// </summary>
     public static class NexoHelperClass
     {
         /// <summary>
-        /// Uchwyt otwartej Sfery; null, gdy Sfera nie działa.
+        /// Handle of the open Sfera; null when the Sfera is not running.
         /// </summary>
         public static Uchwyt Sfera { get; set; }
 
@@ -24,7 +24,7 @@ namespace NexoHelperClass.Core
         }
 
         /// <summary>
-        /// Otwiera bazę na serwerze, logowaniem Windows albo kontem SQL.
+        /// Opens the database on the server, with Windows authentication or a SQL login.
         /// </summary>
         public static bool UruchomSfere(string baza, string serwer, bool autentykacjaWindows, string uzytkownik = null, string haslo = null)
         {
@@ -33,7 +33,7 @@ namespace NexoHelperClass.Core
         }
 
         /// <summary>
-        /// Loguje operatora do otwartej Sfery; błędny login lub hasło rzuca wyjątek.
+        /// Logs the operator into the open Sfera; a wrong login or password throws.
         /// </summary>
         public static void ZalogujOperatoraSfery(string login, string haslo)
         {
@@ -50,8 +50,8 @@ namespace NexoHelperClass.Core
         }
 
         /// <summary>
-        /// Kontrahent, którego tekstowe pole własne poleWlasne ma wartość wartosc (np. ILN).
-        /// Wywołujący podają true w trzecim argumencie.
+        /// The client whose text custom field poleWlasne holds wartosc (e.g. the ILN).
+        /// Callers pass true as the third argument.
         /// </summary>
         public static Podmiot Kontrahent_Szukaj(string wartosc, string poleWlasne, bool poPoluWlasnym)
         {
@@ -59,8 +59,8 @@ namespace NexoHelperClass.Core
         }
 
         /// <summary>
-        /// Tryb "nip": po cyfrach NIP (np. "PL123-456-32-18"); tryb "nazwa": po nazwie skróconej;
-        /// każdy inny tryb to nazwa pola własnego.
+        /// Mode "nip": by the digits of the NIP (e.g. "PL123-456-32-18"); mode "nazwa": by the short name;
+        /// any other mode is the name of a custom field.
         /// </summary>
         public static Podmiot Kontrahent_Szukaj(string wartosc, string tryb)
         {
@@ -82,7 +82,7 @@ namespace NexoHelperClass.Core
         }
 
         /// <summary>
-        /// Gdy nic nie pasuje, zwraca pusty Podmiot (NIP null), a nie null.
+        /// When nothing matches, returns an empty Podmiot (NIP null), not null.
         /// </summary>
         public static Podmiot Kontrahent_Szukaj(string wartosc, NexoRozpoznajKontrahentaPo rozpoznajPo)
         {
@@ -90,7 +90,7 @@ namespace NexoHelperClass.Core
         }
 
         /// <summary>
-        /// Kontrahent o tym NIP i tej nazwie skróconej.
+        /// The client with this NIP and this short name.
         /// </summary>
         public static Podmiot Kontrahent_Szukaj(string nip, string nazwa, NexoRozpoznajKontrahentaPo rozpoznajPo)
         {
@@ -119,7 +119,7 @@ namespace NexoHelperClass.Core
         }
 
         /// <summary>
-        /// Asortyment, którego tekstowe pole własne poleWlasne ma wartość wartosc.
+        /// The product whose text custom field poleWlasne holds wartosc.
         /// </summary>
         public static Asortyment Asortyment_Szukaj(string wartosc, string poleWlasne, bool poPoluWlasnym)
         {
@@ -132,7 +132,7 @@ namespace NexoHelperClass.Core
         }
 
         /// <summary>
-        /// Dostęp do pól własnych danych zamówienia; przy błędzie null i opis w error.
+        /// Access to the custom fields of the order data; on failure null, with the reason in error.
         /// </summary>
         public static PolaWlasneAccessor AccessorPolWlasnychDokumentZK(DokumentZK zamowienieDane, out string error)
         {
@@ -149,7 +149,7 @@ namespace NexoHelperClass.Core
         }
 
         /// <summary>
-        /// Null, gdy wartość lub nazwa pola jest pusta albo pole nie jest zdefiniowane dla typu T.
+        /// Null when the value or the field name is empty, or the field is not defined for type T.
         /// </summary>
         private static T SzukajPoPoluWlasnym<T>(IEnumerable<T> obiekty, string wartosc, string poleWlasne) where T : class
         {
@@ -169,7 +169,7 @@ namespace NexoHelperClass.Core
     }
 
     /// <summary>
-    /// Zbiera powody nieudanego zapisu obiektów Sfery.
+    /// Collects the reasons why Sfera objects failed to save.
     /// </summary>
     public static class Rozszerzenia
     {
@@ -181,7 +181,7 @@ namespace NexoHelperClass.Core
         }
 
         /// <summary>
-        /// Zebrane błędy, po jednym w linii; po odczycie lista jest czyszczona.
+        /// The collected errors, one per line; reading them clears the list.
         /// </summary>
         public static string getBledy()
         {

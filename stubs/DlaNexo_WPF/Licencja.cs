@@ -1,24 +1,24 @@
-// Zastępnik (stand-in) biblioteki DlaNexo_WPF: licencja programu. Zastępuje serwer licencji,
-// który ZAWSZE odmawia: żadna licencja nie jest nigdy znajdowana ani zapisywana.
+// Stand-in of the DlaNexo_WPF library: the program's licence. It stands in for the licence server,
+// which ALWAYS refuses: no licence is ever found or saved.
 using System;
 
 namespace DlaNexo_WPF
 {
     /// <summary>
-    /// Licencja programu dla firmy o danym NIP. W zastępniku licencji nigdy nie ma.
+    /// The program's licence for the company with the given NIP. In the stand-in there is never a licence.
     /// </summary>
     public class Licencja
     {
         /// <summary>
-        /// Parametry opisują, o czyją licencję chodzi; zastępnik ich nie potrzebuje,
-        /// bo odpowiedź jest zawsze ta sama (brak licencji).
+        /// The parameters say whose licence is meant; the stand-in does not need them,
+        /// because the answer is always the same (no licence).
         /// </summary>
         public Licencja(string nip, string program, string wersja)
         {
         }
 
         /// <summary>
-        /// Data ważności; bez licencji DateTime.MinValue.
+        /// Expiry date; DateTime.MinValue without a licence.
         /// </summary>
         public DateTime DataWaznosci
         {
@@ -26,7 +26,7 @@ namespace DlaNexo_WPF
         }
 
         /// <summary>
-        /// Bez licencji program jest traktowany jak wersja demo.
+        /// Without a licence the program is treated as the demo version.
         /// </summary>
         public bool CzyDemo
         {
@@ -54,7 +54,7 @@ namespace DlaNexo_WPF
         }
 
         /// <summary>
-        /// Wczytuje licencję zapisaną w bazie. Zawsze false: licencji nie ma.
+        /// Loads the licence saved in the database. Always false: there is no licence.
         /// </summary>
         public bool WczytajDaneLicencjiDB(string conn)
         {
@@ -62,7 +62,7 @@ namespace DlaNexo_WPF
         }
 
         /// <summary>
-        /// Zapisuje licencję w bazie. Zastępnik niczego nie zapisuje i zawsze zwraca false.
+        /// Saves the licence in the database. The stand-in saves nothing and always returns false.
         /// </summary>
         public bool ZapiszLicencjeDB(string conn, string program, string wersja, bool czyDemo, string licencja, DateTime dataWaznosci, int ileStanowisk, string nrLicencji, string daneDystrybutora, int wersjaZapisu)
         {

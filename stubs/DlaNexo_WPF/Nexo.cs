@@ -1,5 +1,5 @@
-// Zastępnik (stand-in) biblioteki DlaNexo_WPF: odczyt danych firmy i operatorów z bazy ERP
-// (zastępnika InsERT, trzymanego w pamięci).
+// Stand-in of the DlaNexo_WPF library: reads the company's and the operators' data from the ERP database
+// (the InsERT stand-in, kept in memory).
 using System;
 using System.Data.SqlClient;
 using System.Linq;
@@ -9,12 +9,12 @@ using InsERT.Moria.Sfera;
 namespace DlaNexo_WPF
 {
     /// <summary>
-    /// Dane firmy i operatorów z bazy wskazanej zwykłym łańcuchem połączenia SqlClient.
+    /// Company and operator data from the database named by a plain SqlClient connection string.
     /// </summary>
     public static class Nexo
     {
         /// <summary>
-        /// NIP firmy z bazy; "" gdy łańcucha nie da się odczytać albo bazy nie ma.
+        /// The company's NIP from the database; "" when the string cannot be read or the database does not exist.
         /// </summary>
         public static string DajNIP(string conn)
         {
@@ -23,7 +23,7 @@ namespace DlaNexo_WPF
         }
 
         /// <summary>
-        /// Nazwa firmy z bazy; "" gdy łańcucha nie da się odczytać albo bazy nie ma.
+        /// The company's name from the database; "" when the string cannot be read or the database does not exist.
         /// </summary>
         public static string DajNazwe(string conn)
         {
@@ -32,7 +32,7 @@ namespace DlaNexo_WPF
         }
 
         /// <summary>
-        /// Login operatora o danym Id; null, gdy nie ma takiego operatora albo bazy.
+        /// Login of the operator with the given Id; null when there is no such operator or database.
         /// </summary>
         public static string DajLoginDla(int idOperatora, string conn)
         {
@@ -46,7 +46,7 @@ namespace DlaNexo_WPF
         }
 
         /// <summary>
-        /// Baza wskazana przez Data Source i Initial Catalog albo null.
+        /// The database named by Data Source and Initial Catalog, or null.
         /// </summary>
         private static Baza ZnajdzBaze(string conn)
         {

@@ -1,4 +1,4 @@
-// Zastępnik (stand-in) SDK systemu ERP: encje bazy danych, tylko pola, których używa program.
+// Stand-in of the ERP's SDK: the database entities, only the fields that the program uses.
 using System;
 using System.Collections.Generic;
 
@@ -10,7 +10,7 @@ namespace InsERT.Moria.ModelDanych
         public string NIP { get; set; }
         public string NazwaSkrocona { get; set; }
         /// <summary>
-        /// Firma (true) albo osoba.
+        /// A company (true) or a person.
         /// </summary>
         public bool Firma { get; set; } = true;
         public AdresPodmiotu AdresPodstawowy { get; set; } = new AdresPodmiotu();
@@ -47,7 +47,7 @@ namespace InsERT.Moria.ModelDanych
     }
 
     /// <summary>
-    /// Zapis asortymentu użyty na pozycji; tak też są przechowywane usługi jednorazowe.
+    /// The product record used on a line; one-off services are kept this way too.
     /// </summary>
     public class AsortymentHistoria
     {
@@ -67,7 +67,7 @@ namespace InsERT.Moria.ModelDanych
     public class Konfiguracja
     {
         /// <summary>
-        /// Symbol tworzonego dokumentu, np. ZK albo FP.
+        /// Symbol of the document being created, e.g. ZK or FP.
         /// </summary>
         public string Symbol { get; set; }
     }
@@ -118,7 +118,7 @@ namespace InsERT.Moria.ModelDanych
     {
         public decimal Kwota { get; set; }
         /// <summary>
-        /// Termin płatności odroczonej; null dla natychmiastowej.
+        /// Due date of a deferred payment; null for an immediate one.
         /// </summary>
         public DateTime? Termin { get; set; }
         public FormaPlatnosci FormaPlatnosci { get; set; }
@@ -143,7 +143,7 @@ namespace InsERT.Moria.ModelDanych
     }
 
     /// <summary>
-    /// Zamówienie od klienta (ZK) albo faktura pro forma (FP).
+    /// A customer order (ZK) or a pro-forma invoice (FP).
     /// </summary>
     public class DokumentZK
     {

@@ -1,5 +1,5 @@
-// Zastępnik (stand-in) SDK systemu ERP: obiekty obsługi zwracane przez Uchwyt.PodajObiektTypu<T>()
-// i obiekty biznesowe, które tworzą. Działają na bazie w pamięci.
+// Stand-in of the ERP's SDK: the service objects returned by Uchwyt.PodajObiektTypu<T>()
+// and the business objects they create. They work on the in-memory database.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,13 +46,13 @@ namespace InsERT.Moria.Dokumenty.Logistyka
     {
         DokumentZK Dane { get; }
         /// <summary>
-        /// Nagłówek dokumentu (waluta, flaga); w zastępniku to te same dane co Dane.
+        /// Header of the document (currency, flag); in the stand-in it is the same data as Dane.
         /// </summary>
         DokumentZK Dokument { get; }
         PlatnosciDokumentu Platnosci { get; }
         PozycjeDokumentu Pozycje { get; }
         /// <summary>
-        /// Powody, dla których ostatni zapis się nie udał.
+        /// The reasons why the last save failed.
         /// </summary>
         IList<string> Bledy { get; }
         bool Zapisz();
@@ -208,7 +208,7 @@ namespace InsERT.Moria.PolaWlasne2
     public interface IZaawansowanePolaWlasne
     {
         /// <summary>
-        /// Mówi, czy dla encji typu T zdefiniowano tekstowe pole własne o tej nazwie.
+        /// Tells whether a text custom field of this name is defined for entities of type T.
         /// </summary>
         bool SprobujPobracZaawansowanePoleWlasne<T>(string nazwa, out IZaawansowanePoleWlasne definicja);
     }
@@ -279,7 +279,7 @@ namespace InsERT.Moria.Uzytkownicy
     public interface IZalogowanyUzytkownik
     {
         /// <summary>
-        /// Operator zalogowany przez uchwyt; null przed zalogowaniem.
+        /// The operator logged in through the handle; null before logging in.
         /// </summary>
         Uzytkownik Dane { get; }
     }

@@ -1,5 +1,5 @@
-// Zastępnik (stand-in) SDK systemu ERP: uchwyt Sfery i bazy danych trzymane w pamięci.
-// Nie łączy się z żadnym serwerem; dane wypełnia ten, kto bazę tworzy (np. testy).
+// Stand-in of the ERP's SDK: the Sfera handle and databases kept in memory.
+// It connects to no server; whoever creates a database fills it (e.g. the tests).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +8,7 @@ using InsERT.Moria.ModelDanych;
 namespace InsERT.Moria.Sfera
 {
     /// <summary>
-    /// Jedna baza danych ERP, w pamięci, rozpoznawana po serwerze i nazwie.
+    /// One ERP database, in memory, identified by server and name.
     /// </summary>
     public class Baza
     {
@@ -16,7 +16,7 @@ namespace InsERT.Moria.Sfera
         private int ostatnieId;
 
         /// <summary>
-        /// Zwraca bazę o tej nazwie na tym serwerze, tworząc ją, gdy jej nie ma.
+        /// Returns the database of this name on this server, creating it when it does not exist.
         /// </summary>
         public static Baza Utworz(string serwer, string nazwa)
         {
@@ -33,7 +33,7 @@ namespace InsERT.Moria.Sfera
         }
 
         /// <summary>
-        /// Istniejąca baza albo null.
+        /// The existing database or null.
         /// </summary>
         public static Baza Pobierz(string serwer, string nazwa)
         {
@@ -62,7 +62,7 @@ namespace InsERT.Moria.Sfera
         public List<SposobDostawy> SposobyDostawy { get; } = new List<SposobDostawy>();
 
         /// <summary>
-        /// Definicje tekstowych pól własnych: nazwy pól dla każdego typu encji.
+        /// Definitions of the text custom fields: the field names for each entity type.
         /// </summary>
         public Dictionary<Type, List<string>> PolaWlasne { get; } = new Dictionary<Type, List<string>>
         {
@@ -72,7 +72,7 @@ namespace InsERT.Moria.Sfera
         };
 
         /// <summary>
-        /// Wartości pól własnych każdego obiektu (klucz: sam obiekt).
+        /// Custom field values of each object (key: the object itself).
         /// </summary>
         public Dictionary<object, Dictionary<string, string>> WartosciPolWlasnych { get; } = new Dictionary<object, Dictionary<string, string>>();
 
@@ -89,7 +89,7 @@ namespace InsERT.Moria.Sfera
     }
 
     /// <summary>
-    /// Uchwyt otwartej bazy: daje obiekty obsługi i dostęp do pól własnych.
+    /// Handle of an open database: gives the service objects and access to custom fields.
     /// </summary>
     public class Uchwyt : IDisposable
     {
@@ -99,7 +99,7 @@ namespace InsERT.Moria.Sfera
         }
 
         /// <summary>
-        /// Otwiera istniejącą bazę. Zastępnik nie prowadzi loginów SQL, więc nie sprawdza poświadczeń.
+        /// Opens an existing database. The stand-in keeps no SQL logins, so it does not check credentials.
         /// </summary>
         public static Uchwyt Uruchom(string serwer, string nazwaBazy, bool autentykacjaWindows, string uzytkownikSql, string hasloSql)
         {
@@ -151,7 +151,7 @@ namespace InsERT.Moria.Sfera
         }
 
         /// <summary>
-        /// Dostęp do tekstowych pól własnych jednego obiektu.
+        /// Access to the text custom fields of one object.
         /// </summary>
         public PolaWlasneAccessor UtworzPolaWlasneAdv2Accessor(object obiekt, bool tylkoZdefiniowane)
         {
@@ -207,7 +207,7 @@ namespace InsERT.Moria.Sfera
     }
 
     /// <summary>
-    /// Zbiór encji jednego rodzaju z bazy.
+    /// The set of entities of one kind in the database.
     /// </summary>
     public class ZbiorDanych<T>
     {
@@ -225,7 +225,7 @@ namespace InsERT.Moria.Sfera
     }
 
     /// <summary>
-    /// Obiekt obsługi, którego Dane to jeden zbiór encji z bazy.
+    /// A service object whose Dane is one set of entities in the database.
     /// </summary>
     public abstract class ObslugaZbioru<T>
     {
@@ -241,7 +241,7 @@ namespace InsERT.Moria.Sfera
 namespace InsERT.Moria.API
 {
     /// <summary>
-    /// Przestrzeń nazw zastępnika; kod programu tylko ją importuje.
+    /// Namespace of the stand-in; the program's code only imports it.
     /// </summary>
     public static class ZnacznikApi { }
 }
@@ -249,7 +249,7 @@ namespace InsERT.Moria.API
 namespace InsERT.Moria.ModelDanych.Metadane
 {
     /// <summary>
-    /// Przestrzeń nazw zastępnika; kod programu tylko ją importuje.
+    /// Namespace of the stand-in; the program's code only imports it.
     /// </summary>
     public static class ZnacznikMetadanych { }
 }
@@ -257,7 +257,7 @@ namespace InsERT.Moria.ModelDanych.Metadane
 namespace InsERT.Mox.EntityFrameworkSupport
 {
     /// <summary>
-    /// Przestrzeń nazw zastępnika; kod programu tylko ją importuje.
+    /// Namespace of the stand-in; the program's code only imports it.
     /// </summary>
     public static class ZnacznikEntityFramework { }
 }

@@ -1,4 +1,4 @@
-// Zastępnik (stand-in) biblioteki Telerik UI for WPF: przestrzeń XAML oraz RadButton, RadListBox, Label.
+// Stand-in of the Telerik UI for WPF library: the XAML namespace and RadButton, RadListBox, Label.
 using System.Windows.Controls;
 
 [assembly: System.Windows.Markup.XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Controls")]

@@ -1,4 +1,4 @@
-// Zastępnik (stand-in) biblioteki Telerik UI for WPF: RadMenu, RadMenuItem, RadRoutedEventArgs.
+// Stand-in of the Telerik UI for WPF library: RadMenu, RadMenuItem, RadRoutedEventArgs.
 using System;
 using System.Windows;
 using System.Windows.Controls;

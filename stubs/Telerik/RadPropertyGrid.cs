@@ -1,4 +1,4 @@
-// Zastępnik (stand-in) biblioteki Telerik UI for WPF: prosty RadPropertyGrid budowany w kodzie.
+// Stand-in of the Telerik UI for WPF library: a simple RadPropertyGrid built in code.
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;

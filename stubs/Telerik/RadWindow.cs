@@ -1,5 +1,5 @@
-// Zastępnik (stand-in) biblioteki Telerik UI for WPF: RadWindow pokazywany w zwykłym oknie WPF,
-// DialogParameters, WindowPreviewClosedEventArgs i ParentOfType.
+// Stand-in of the Telerik UI for WPF library: RadWindow shown in a plain WPF window,
+// DialogParameters, WindowPreviewClosedEventArgs and ParentOfType.
 using System;
 using System.ComponentModel;
 using System.Windows;

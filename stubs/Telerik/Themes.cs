@@ -1,4 +1,4 @@
-// Zastępnik (stand-in) biblioteki Telerik UI for WPF: StyleManager i klasy motywów (bez stylowania).
+// Stand-in of the Telerik UI for WPF library: StyleManager and the theme classes (no styling).
 using System.Xml.Serialization;
 
 namespace Telerik.Windows.Controls

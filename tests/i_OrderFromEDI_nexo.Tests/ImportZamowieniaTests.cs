@@ -9,7 +9,7 @@ using static PomocneECOD.OrderClass;
 namespace i_OrderFromEDI_nexo.Tests
 {
     /// <summary>
-    /// Plik EDI -> Deserializer -> OperacjeNexo, z ustawieniami zapisanymi i odczytanymi jak w programie.
+    /// EDI file -> Deserializer -> OperacjeNexo, with settings saved and read as the program does.
     /// </summary>
     [Collection("Sfera")]
     public class ImportZamowieniaTests : TestyPl

@@ -13,8 +13,8 @@ using static PomocneECOD.OrderClass;
 namespace i_OrderFromEDI_nexo.Tests
 {
     /// <summary>
-    /// Baza ERP w pamięci i Sfera uruchomiona przez NexoHelperClass, zanim którykolwiek test
-    /// dotknie OperacjeNexo (ta klasa czyta uchwyt raz, przy pierwszym użyciu).
+    /// The in-memory ERP database and the Sfera started through NexoHelperClass before any test
+    /// touches OperacjeNexo (that class reads the handle once, at its first use).
     /// </summary>
     public class SferaFixture
     {
@@ -60,7 +60,7 @@ namespace i_OrderFromEDI_nexo.Tests
         }
 
         /// <summary>
-        /// Ustawienia klienta w postaci, w jakiej tworzy je okno Ustawienia dla nowego klienta.
+        /// Client settings in the form the Ustawienia window creates them for a new client.
         /// </summary>
         public static OrderSetingsKlienta UstawieniaKlienta(string nip)
         {
@@ -101,7 +101,7 @@ namespace i_OrderFromEDI_nexo.Tests
         }
 
         /// <summary>
-        /// Ustawienia globalne jak z okna Ustawienia: klient rozpoznawany po ILN w polu własnym "ILN".
+        /// Global settings as from the Ustawienia window: the client is recognised by the ILN in the custom field "ILN".
         /// </summary>
         public static OrderSetingsGlobal UstawieniaGlobalne()
         {
@@ -117,7 +117,7 @@ namespace i_OrderFromEDI_nexo.Tests
         }
 
         /// <summary>
-        /// Zapis i odczyt ustawień tak, jak robią to Ustawienia (zapis) i Deserializer (odczyt).
+        /// Saves and reads settings the way Ustawienia (save) and Deserializer (read) do.
         /// </summary>
         public static T PrzezBaze<T>(T ustawienia)
         {
@@ -138,7 +138,7 @@ namespace i_OrderFromEDI_nexo.Tests
     public class SferaKolekcja : ICollectionFixture<SferaFixture> { }
 
     /// <summary>
-    /// Program działa na polskim Windows: liczby typu "12,5" czyta kultura pl-PL.
+    /// The program runs on Polish Windows: numbers such as "12,5" are read by the pl-PL culture.
     /// </summary>
     public abstract class TestyPl
     {

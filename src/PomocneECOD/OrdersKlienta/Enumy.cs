@@ -1,7 +1,7 @@
 namespace PomocneECOD.OrdersKlienta
 {
     /// <summary>
-    /// Rodzaj dokumentu tworzonego z zamówienia: zamówienie od klienta albo faktura pro forma.
+    /// Kind of document made from the order: a customer order or a pro-forma invoice.
     /// </summary>
     public enum NexoTypDokumentu
     {
@@ -10,7 +10,7 @@ namespace PomocneECOD.OrdersKlienta
     }
 
     /// <summary>
-    /// Pole asortymentu, po którym szukany jest towar z pozycji zamówienia.
+    /// Product field by which the product of an order line is looked up.
     /// </summary>
     public enum NexoRozpoznajTowarPo
     {
@@ -21,7 +21,7 @@ namespace PomocneECOD.OrdersKlienta
     }
 
     /// <summary>
-    /// Cena z zamówienia ustawiana na pozycji.
+    /// Which price from the order is set on the line.
     /// </summary>
     public enum TypCeny
     {
@@ -32,7 +32,7 @@ namespace PomocneECOD.OrdersKlienta
     }
 
     /// <summary>
-    /// Sposób rozpoznania kontrahenta; ToString().ToLower() daje "nip", "nazwa" albo "pw".
+    /// How the client is recognised; ToString().ToLower() gives "nip", "nazwa" or "pw".
     /// </summary>
     public enum NexoRozpoznajKontrahentaPo
     {
@@ -43,7 +43,7 @@ namespace PomocneECOD.OrdersKlienta
     }
 
     /// <summary>
-    /// Rola kontrahenta na dokumencie; nazwy porównywane są z ToString() tych wartości.
+    /// Role of the client on the document; names are compared with ToString() of these values.
     /// </summary>
     public enum NexoKontrahentaNaDokumencie
     {

@@ -1,11 +1,11 @@
-// Zastępnik (stand-in) biblioteki DlaNexo_WPF: klient usługi serwera licencji, który
-// zawsze odrzuca transakcję zakupu.
+// Stand-in of the DlaNexo_WPF library: the client of the licence server's service, which
+// always rejects the purchase transaction.
 using System;
 
 namespace DlaNexo_WPF.GenLicWS_v4
 {
     /// <summary>
-    /// Klient serwera licencji. Każda próba rozpoczęcia transakcji kończy się odmową.
+    /// Client of the licence server. Every attempt to start a transaction is refused.
     /// </summary>
     public class LicGen_v4
     {
@@ -14,8 +14,8 @@ namespace DlaNexo_WPF.GenLicWS_v4
         }
 
         /// <summary>
-        /// Rozpoczyna transakcję zakupu licencji. Zawsze rzuca InvalidOperationException,
-        /// bo serwer licencji odmawia.
+        /// Starts a licence purchase transaction. Always throws InvalidOperationException,
+        /// because the licence server refuses.
         /// </summary>
         public Guid StartTransakcji(string nr, string nip, string dodatkowy, string inny)
         {

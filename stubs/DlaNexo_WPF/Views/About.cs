@@ -1,4 +1,4 @@
-// Zastępnik (stand-in) biblioteki DlaNexo_WPF: okno "O programie" z danymi licencji.
+// Stand-in of the DlaNexo_WPF library: the "O programie" (about) window with the licence data.
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
@@ -6,7 +6,7 @@ using Telerik.Windows.Controls;
 namespace DlaNexo_WPF.Views
 {
     /// <summary>
-    /// Okno (RadWindow) z nazwą firmy, programem i danymi licencji oraz przyciskiem OK.
+    /// A window (RadWindow) with the company name, the program, the licence data and an OK button.
     /// </summary>
     public class About : RadWindow
     {

@@ -1,5 +1,5 @@
-// Zastępnik (stand-in) biblioteki DlaNexo_WPF: okno pobierania licencji. Serwer licencji,
-// który zastępuje, ZAWSZE odmawia, więc okno nigdy nie zwraca licencji.
+// Stand-in of the DlaNexo_WPF library: the licence download window. The licence server
+// it stands in for ALWAYS refuses, so the window never returns a licence.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,8 +7,8 @@ using System.Windows.Controls;
 namespace DlaNexo_WPF.Views
 {
     /// <summary>
-    /// Okno, które pokazuje, o jaką licencję by prosiło (program, wersja, klient, NIP, numer),
-    /// oraz odmowę serwera licencji. Licencja zawsze pozostaje null.
+    /// A window that shows which licence it would ask for (program, version, client, NIP, number)
+    /// and the licence server's refusal. Licencja always stays null.
     /// </summary>
     public class LicencjaDla : Window
     {
@@ -38,7 +38,7 @@ namespace DlaNexo_WPF.Views
             panel.Children.Add(btnZamknij);
             Content = panel;
 
-            // Opis zapytania powstaje przy pokazaniu okna, gdy właściwości są już ustawione.
+            // The request's description is built when the window is shown, once the properties are set.
             Loaded += (s, e) =>
             {
                 txtZapytanie.Text = "Zapytanie do serwera licencji:\n"
@@ -60,7 +60,7 @@ namespace DlaNexo_WPF.Views
         public string NIP { get; set; }
 
         /// <summary>
-        /// Pobrana licencja. Serwer zawsze odmawia, więc zawsze null.
+        /// The downloaded licence. The server always refuses, so always null.
         /// </summary>
         public string Licencja
         {

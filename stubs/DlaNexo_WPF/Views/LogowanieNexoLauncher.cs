@@ -1,9 +1,9 @@
-// Zastępnik (stand-in) biblioteki DlaNexo_WPF: okno logowania przy uruchomieniu z launchera nexo.
+// Stand-in of the DlaNexo_WPF library: the login window used when started by the nexo launcher.
 namespace DlaNexo_WPF.Views
 {
     /// <summary>
-    /// Okno logowania do bazy i operatora przy starcie z launchera. Wynik: DialogRes,
-    /// Get_Conn i Get_User (zaszyfrowane).
+    /// Login window for the database and the operator at a start by the launcher. Result: DialogRes,
+    /// Get_Conn and Get_User (encrypted).
     /// </summary>
     public class LogowanieNexoLauncher : OknoPolaczenia
     {
@@ -13,7 +13,7 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Otwiera okno z polami operatora wypełnionymi z ODSZYFROWANEGO łańcucha "id|nazwa|hasło".
+        /// Opens the window with the operator fields filled from the DECRYPTED string "id|nazwa|hasło".
         /// </summary>
         public LogowanieNexoLauncher(string user)
             : this()
@@ -22,7 +22,7 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Ustawia tytuł okna.
+        /// Sets the window title.
         /// </summary>
         public string Set_Header
         {
@@ -30,7 +30,7 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// True po zatwierdzeniu poprawnych danych przyciskiem OK.
+        /// True after valid data are confirmed with the OK button.
         /// </summary>
         public bool DialogRes
         {
@@ -38,7 +38,7 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Zaszyfrowany łańcuch "id|nazwa|hasło" operatora zbudowany po OK; "" wcześniej.
+        /// The operator's encrypted "id|nazwa|hasło" string built after OK; "" before.
         /// </summary>
         public string Get_User
         {
@@ -46,7 +46,7 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Zaszyfrowany łańcuch połączenia zbudowany po OK; "" wcześniej.
+        /// The encrypted connection string built after OK; "" before.
         /// </summary>
         public string Get_Conn
         {

@@ -1,5 +1,5 @@
-// Zastępnik (stand-in) biblioteki DlaNexo_WPF: wspólna podstawa okien z parametrami
-// połączenia z bazą i danymi operatora (pola, sprawdzanie i budowa zaszyfrowanych łańcuchów).
+// Stand-in of the DlaNexo_WPF library: the common base of the windows with the database
+// connection parameters and the operator's data (fields, checks and building the encrypted strings).
 using System;
 using System.Data.SqlClient;
 using System.Globalization;
@@ -10,9 +10,9 @@ using Pomocne;
 namespace DlaNexo_WPF.Views
 {
     /// <summary>
-    /// Okno z polami: serwer, baza, logowanie Windows, użytkownik i hasło SQL, id, nazwa
-    /// i hasło operatora. Po OK buduje i szyfruje (Szyfrujv2) dwa łańcuchy:
-    /// połączenie w jednym z dwóch stałych układów oraz "id|nazwa|hasło" operatora.
+    /// A window with the fields: server, database, Windows login, SQL user and password, the operator's
+    /// id, name and password. After OK it builds and encrypts (Szyfrujv2) two strings:
+    /// the connection in one of two fixed layouts and the operator's "id|nazwa|hasło".
     /// </summary>
     public abstract class OknoPolaczenia : Window
     {
@@ -71,23 +71,23 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Zaszyfrowany łańcuch połączenia zbudowany po OK; "" wcześniej.
+        /// The encrypted connection string built after OK; "" before.
         /// </summary>
         protected string ZaszyfrowanePolaczenie { get; private set; } = "";
 
         /// <summary>
-        /// Zaszyfrowany łańcuch "id|nazwa|hasło" operatora zbudowany po OK; "" wcześniej.
+        /// The operator's encrypted "id|nazwa|hasło" string built after OK; "" before.
         /// </summary>
         protected string ZaszyfrowanyUzytkownik { get; private set; } = "";
 
         /// <summary>
-        /// True, gdy okno zamknięto przyciskiem OK z poprawnymi danymi.
+        /// True when the window was closed with the OK button and valid data.
         /// </summary>
         protected bool Zatwierdzono { get; private set; }
 
         /// <summary>
-        /// Wypełnia pola serwera z ODSZYFROWANEGO łańcucha połączenia; pusty lub błędny
-        /// łańcuch zostawia pola bez zmian.
+        /// Fills the server fields from the DECRYPTED connection string; an empty or invalid
+        /// string leaves the fields unchanged.
         /// </summary>
         protected void WypelnijPolaczenie(string polaczenie)
         {
@@ -119,8 +119,8 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Wypełnia pola operatora z ODSZYFROWANEGO łańcucha "id|nazwa|hasło"; brakujące
-        /// części zostają puste.
+        /// Fills the operator fields from the DECRYPTED string "id|nazwa|hasło"; missing
+        /// parts stay empty.
         /// </summary>
         protected void WypelnijUzytkownika(string uzytkownik)
         {
@@ -135,8 +135,8 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Łańcuch połączenia w jednym z dwóch układów, które program dzieli po ';' i '='
-        /// według pozycji.
+        /// The connection string in one of the two layouts that the program splits on ';' and '='
+        /// by position.
         /// </summary>
         internal static string ZbudujPolaczenie(bool logowanieWindows, string serwer, string baza, string uzytkownikSql, string hasloSql)
         {
@@ -148,7 +148,7 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Łańcuch operatora "id|nazwa|hasło".
+        /// The operator string "id|nazwa|hasło".
         /// </summary>
         internal static string ZbudujUzytkownika(int idOperatora, string nazwa, string haslo)
         {

@@ -1,11 +1,11 @@
-// Zastępnik (stand-in) biblioteki DlaNexo_WPF: okno parametrów połączenia z bazą nexo.
+// Stand-in of the DlaNexo_WPF library: the window of the nexo database connection parameters.
 using Pomocne;
 
 namespace DlaNexo_WPF.Views
 {
     /// <summary>
-    /// Okno ustawień połączenia z bazą i danych operatora. Wynik czyta się z DialogResult
-    /// okna oraz z Get_Connection i Get_User (zaszyfrowanych).
+    /// Window of the database connection settings and the operator's data. The result is read from
+    /// the window's DialogResult and from Get_Connection and Get_User (encrypted).
     /// </summary>
     public class ParametryPolaczeniaNexo : OknoPolaczenia
     {
@@ -15,8 +15,8 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Otwiera okno wypełnione z ZASZYFROWANYCH łańcuchów połączenia i operatora;
-        /// puste lub nieczytelne łańcuchy zostawiają pola puste.
+        /// Opens the window filled from the ENCRYPTED connection and operator strings;
+        /// empty or unreadable strings leave the fields empty.
         /// </summary>
         public ParametryPolaczeniaNexo(string conn, string user)
             : this()
@@ -26,7 +26,7 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Zaszyfrowany łańcuch połączenia zbudowany po OK; "" wcześniej.
+        /// The encrypted connection string built after OK; "" before.
         /// </summary>
         public string Get_Connection
         {
@@ -34,7 +34,7 @@ namespace DlaNexo_WPF.Views
         }
 
         /// <summary>
-        /// Zaszyfrowany łańcuch "id|nazwa|hasło" operatora zbudowany po OK; "" wcześniej.
+        /// The operator's encrypted "id|nazwa|hasło" string built after OK; "" before.
         /// </summary>
         public string Get_User
         {
