@@ -50,14 +50,26 @@ namespace DlaNexo_WPF
         /// </summary>
         private static Baza ZnajdzBaze(string conn)
         {
+            SqlConnectionStringBuilder budowniczy = CzytajPolaczenie(conn);
+            if (budowniczy == null || string.IsNullOrEmpty(budowniczy.DataSource) || string.IsNullOrEmpty(budowniczy.InitialCatalog))
+            {
+                return null;
+            }
+            return Baza.Pobierz(budowniczy.DataSource, budowniczy.InitialCatalog);
+        }
+
+        /// <summary>
+        /// The parsed connection string; null when it is empty or cannot be read.
+        /// </summary>
+        internal static SqlConnectionStringBuilder CzytajPolaczenie(string conn)
+        {
             if (string.IsNullOrWhiteSpace(conn))
             {
                 return null;
             }
-            SqlConnectionStringBuilder budowniczy;
             try
             {
-                budowniczy = new SqlConnectionStringBuilder(conn);
+                return new SqlConnectionStringBuilder(conn);
             }
             catch (ArgumentException)
             {
@@ -67,11 +79,6 @@ namespace DlaNexo_WPF
             {
                 return null;
             }
-            if (string.IsNullOrEmpty(budowniczy.DataSource) || string.IsNullOrEmpty(budowniczy.InitialCatalog))
-            {
-                return null;
-            }
-            return Baza.Pobierz(budowniczy.DataSource, budowniczy.InitialCatalog);
         }
     }
 }

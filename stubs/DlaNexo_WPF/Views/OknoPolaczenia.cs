@@ -1,6 +1,5 @@
 // Stand-in of the DlaNexo_WPF library: the common base of the windows with the database
 // connection parameters and the operator's data (fields, checks and building the encrypted strings).
-using System;
 using System.Data.SqlClient;
 using System.Globalization;
 using System.Windows;
@@ -91,20 +90,8 @@ namespace DlaNexo_WPF.Views
         /// </summary>
         protected void WypelnijPolaczenie(string polaczenie)
         {
-            if (string.IsNullOrWhiteSpace(polaczenie))
-            {
-                return;
-            }
-            SqlConnectionStringBuilder budowniczy;
-            try
-            {
-                budowniczy = new SqlConnectionStringBuilder(polaczenie);
-            }
-            catch (ArgumentException)
-            {
-                return;
-            }
-            catch (FormatException)
+            SqlConnectionStringBuilder budowniczy = Nexo.CzytajPolaczenie(polaczenie);
+            if (budowniczy == null)
             {
                 return;
             }
