@@ -1155,11 +1155,11 @@ namespace i_OrderFromEDI_nexo
                     string nazwa = klikMenu.Header.ToString();
                     if (nazwa != "Dodaj nowy")
                     {
-                        List<LocalMenu> lokalne = JsonConvert.DeserializeObject<List<LocalMenu>>(Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.LocalSettings));
-                        int result = lokalne.Where(x => x.Nazwa == nazwa).Select(x => x.IDusera).FirstOrDefault();
+                        LocalMenu wybrany = JsonConvert.DeserializeObject<List<LocalMenu>>(Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.LocalSettings)).FirstOrDefault(x => x.Nazwa == nazwa);
+                        int result = wybrany != null ? wybrany.IDusera : 0;
                         if (result > 0)
                         {
-                            Ustawienia ustaw = new Ustawienia(result, nazwa, lokalne.Where(x => x.Nazwa == nazwa).Select(x => x.NIP).FirstOrDefault());
+                            Ustawienia ustaw = new Ustawienia(result, nazwa, wybrany.NIP);
                             ustaw.Owner = Application.Current.MainWindow;
                             ustaw.ShowDialog();
 
