@@ -36,11 +36,10 @@ namespace i_OrderFromEDI_nexo
         xmlRoot.IsNullable = true;
         
         serializer = new XmlSerializer(typeof (DocumentOrder), xmlRoot);
-        StreamReader reader = new StreamReader(path);
-        
-        OC = (DocumentOrder) serializer.Deserialize(reader);
-        
-        reader.Close();
+        using (StreamReader reader = new StreamReader(path))
+        {
+          OC = (DocumentOrder) serializer.Deserialize(reader);
+        }
         
         if (OC != null)
           return true;
@@ -211,7 +210,7 @@ namespace i_OrderFromEDI_nexo
             }
             else
             {
-              ErrorMessage = ErrorMessage + "Brak klienta w bazie danych: " + (!string.IsNullOrEmpty(OC.OrderParties.Buyer.Name) ? OC.OrderParties.Buyer.Name +"\n" : "") + "ILN: " + OC.OrderParties.Buyer.ILN + "\nDodaj nowego klienta lub sprawdź poprawność zamówienia";
+              ErrorMessage = ErrorMessage + "Brak klienta w bazie danych: " + (!string.IsNullOrEmpty(OC.OrderParties.Buyer?.Name) ? OC.OrderParties.Buyer.Name +"\n" : "") + "ILN: " + OC.OrderParties.Buyer?.ILN + "\nDodaj nowego klienta lub sprawdź poprawność zamówienia";
             }
           }
         }

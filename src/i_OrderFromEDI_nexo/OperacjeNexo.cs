@@ -86,13 +86,13 @@ namespace i_OrderFromEDI_nexo
 
                 if (orderSetingsKlienta.NIP != null)
                 {
+                    // Dashes and spaces are removed before comparing. For example,
+                    // "123-456-78-90" becomes "1234567890", so the stored NIP must be in that
+                    // plain form to match.
+                    string WydobytyNIP = orderSetingsKlienta.NIP.Replace("-", "").Replace(" ", "");
+
                     if (orderSetingsKlienta.OrderNumber.CzyNumerOryginalu == true)
                     {
-                        // Dashes and spaces are removed before comparing. For example,
-                        // "123-456-78-90" becomes "1234567890", so the stored NIP must be in that
-                        // plain form to match.
-                        string WydobytyNIP = orderSetingsKlienta.NIP.Replace("-", "").Replace(" ", "");
-
                         // When nothing matches, FirstOrDefault yields the default Id, which never
                         // passes the > 0 test. So a value above 0 means a matching document
                         // exists.
@@ -106,7 +106,7 @@ namespace i_OrderFromEDI_nexo
                     {
                         if (!CzyIstnieje)
                         {
-                            if (_ZamowieniaOdKlientow.Dane.Wszystkie().Where(x => x.Podtytul == numerZamowienia).Where(x => x.Podmiot.NIP == orderSetingsKlienta.NIP).Select(x => x.Id).FirstOrDefault() > 0)
+                            if (_ZamowieniaOdKlientow.Dane.Wszystkie().Where(x => x.Podtytul == numerZamowienia).Where(x => x.Podmiot.NIP == WydobytyNIP).Select(x => x.Id).FirstOrDefault() > 0)
                             {
                                 CzyIstnieje = true;
                             }
@@ -130,7 +130,7 @@ namespace i_OrderFromEDI_nexo
                                 // ToList loads every order of this customer, and a custom field
                                 // accessor is built for each one. The cost grows with the number
                                 // of orders the customer has.
-                                var listaZamowien = _ZamowieniaOdKlientow.Dane.Wszystkie().Where(x => x.Podmiot.NIP == orderSetingsKlienta.NIP).ToList();
+                                var listaZamowien = _ZamowieniaOdKlientow.Dane.Wszystkie().Where(x => x.Podmiot.NIP == WydobytyNIP).ToList();
 
                                 for (int i = 0; i < listaZamowien.Count; i++)
                                 {
@@ -208,6 +208,12 @@ namespace i_OrderFromEDI_nexo
                 var _ZamowieniaOdKlientow = Sfera.PodajObiektTypu<InsERT.Moria.Dokumenty.Logistyka.IZamowieniaOdKlientow>();
 
                 #region  kreacja
+
+                // A document left unsaved by the previous order is released before it is replaced.
+                if (Zamowienie != null)
+                {
+                    Zamowienie.Dispose();
+                }
 
                 // Only the FP document type builds a pro-forma. Any other type, and null settings,
                 // build a customer order. Both are created from the same order collection with a
@@ -867,12 +873,7 @@ namespace i_OrderFromEDI_nexo
                                                 {
                                                     if (_uwagi[i] != null)
                                                     {
-                                                        // The joined text is passed to string.Format as the
-                                                        // format string itself. A brace in any slot text
-                                                        // therefore makes it throw FormatException. The
-                                                        // Remarks section then logs the exception and no
-                                                        // remarks are written.
-                                                        Uwagi = string.Format(Uwagi + _uwagi[i] + " \n ");
+                                                        Uwagi = Uwagi + _uwagi[i] + " \n ";
                                                     }
                                                 }
 
@@ -905,7 +906,7 @@ namespace i_OrderFromEDI_nexo
                                                     // \n ".
                                                     if (localSettings.Remarks.CzyPoleUwagi == true || czyZostalaUstawionaUwaga == false)
                                                     {                                           
-                                                        Zamowienie.Dane.Uwagi = string.Format(orderHeader.Remarks + " \n " + Uwagi);                                           
+                                                        Zamowienie.Dane.Uwagi = orderHeader.Remarks + " \n " + Uwagi;                                           
                                                         czyZostalaUstawionaUwaga = true;
                                                     }
                                                 }
@@ -2154,7 +2155,7 @@ namespace i_OrderFromEDI_nexo
                                             {
                                                 if (_uwagi[i] != null)
                                                 {
-                                                    Uwagi = string.Format(Uwagi + _uwagi[i] + " \n ");
+                                                    Uwagi = Uwagi + _uwagi[i] + " \n ";
                                                 }
                                             }
 
@@ -2172,7 +2173,7 @@ namespace i_OrderFromEDI_nexo
                                                             // On this path the custom field gets the message
                                                             // remarks followed by the slot text, the same text
                                                             // the Uwagi field receives.
-                                                            accessorPW.UstawWartoscTypuTekst(pwName, string.Format(orderHeader.Remarks + " \n " + Uwagi));
+                                                            accessorPW.UstawWartoscTypuTekst(pwName, orderHeader.Remarks + " \n " + Uwagi);
                                                             czyZostalaUstawionaUwaga = true;
 
                                                         }
@@ -2185,7 +2186,7 @@ namespace i_OrderFromEDI_nexo
                                                 // not take the remarks.
                                                 if (localSettings.Remarks.CzyPoleUwagi == true || czyZostalaUstawionaUwaga == false)
                                                 {                                            
-                                                    Zamowienie.Dane.Uwagi = string.Format(orderHeader.Remarks + " \n " + Uwagi);                                            
+                                                    Zamowienie.Dane.Uwagi = orderHeader.Remarks + " \n " + Uwagi;                                            
                                                     czyZostalaUstawionaUwaga = true;
                                                 }
 
@@ -3138,8 +3139,9 @@ namespace i_OrderFromEDI_nexo
                                             }
 
                                             // The delivery address and Odbiorca come from the
-                                            // matched party's current main address.
-                                            if (MiejsceDostawy != null)
+                                            // matched party's current main address. The empty
+                                            // party left when no search ran is not a match.
+                                            if (MiejsceDostawy != null && MiejsceDostawy.Id > 0)
                                             {
                                                 Zamowienie.Dane.MiejsceDostawy = MiejsceDostawy.AdresPodstawowy.Aktualny;
                                                 Zamowienie.Dane.Odbiorca = MiejsceDostawy;
@@ -3202,7 +3204,7 @@ namespace i_OrderFromEDI_nexo
                                                 }
                                             }
 
-                                            if (OstatecznyOdbiorca != null)
+                                            if (OstatecznyOdbiorca != null && OstatecznyOdbiorca.Id > 0)
                                             {
                                                 // This runs after the delivery point, so a found
                                                 // ultimate customer replaces the delivery party as
@@ -3465,6 +3467,7 @@ namespace i_OrderFromEDI_nexo
                         for (int i = 0; i < listaPozycji.Count; ++i)
                         {
                             _asortyment = null;
+                            Uwagi.Clear();
 
                             try
                             {
@@ -3489,11 +3492,10 @@ namespace i_OrderFromEDI_nexo
                                 }
 
                                 // When the main search gives nothing, two custom field searches
-                                // follow: by BuyerItemCode, then by SupplierItemCode. When both
-                                // field names are configured, the second search also runs and its
-                                // result replaces the first one. The codes must be non-null here
-                                // because Length is read. A null code throws, the lookup error is
-                                // logged, and the line continues below.
+                                // follow: by BuyerItemCode, then by SupplierItemCode. The second
+                                // search runs only when the first found nothing. The codes must be
+                                // non-null here because Length is read. A null code throws, the
+                                // lookup error is logged, and the line continues below.
                                 if (_asortyment == null || _asortyment.Id == 0)
                                 {
                                     if (orderSetingsKlienta.BuyerItemCode.PoleWlasne != null)
@@ -3503,7 +3505,7 @@ namespace i_OrderFromEDI_nexo
                                             _asortyment = NexoHelperClass.Core.NexoHelperClass.Asortyment_Szukaj(listaPozycji[i].LineItem.BuyerItemCode, orderSetingsKlienta.BuyerItemCode.PoleWlasne,true);
                                         }
                                     }
-                                    if (orderSetingsKlienta.SupplierItemCode.PoleWlasne != null)
+                                    if (orderSetingsKlienta.SupplierItemCode.PoleWlasne != null && _asortyment == null)
                                     {
 
                                         if (listaPozycji[i].LineItem.SupplierItemCode.Length > 0)
@@ -3963,7 +3965,7 @@ namespace i_OrderFromEDI_nexo
                             }
                             catch (Exception e)
                             {
-                                listaBledowPozycji.Add("Blad na pozycji " + listaPozycji.Count + "Blad " + e.Message);
+                                listaBledowPozycji.Add("Blad na pozycji " + (i + 1) + "Blad " + e.Message);
                             }
                         }
                         #endregion

@@ -97,6 +97,11 @@ namespace i_OrderFromEDI_nexo.Tests
             Assert.False(Przygotuj(SferaFixture.WczytajZamowienie("DUP/1"), klient, globalne));
             Assert.Contains(OperacjeNexo.listaBledow, x => x.Contains("już istnieje w systemie"));
 
+            OrderSetingsKlienta nipZKreskami = SferaFixture.UstawieniaKlienta("123-456-32-18");
+            nipZKreskami.OrderNumber = new OrderNumber() { CzyPolePodtytul = true };
+            Importuj(SferaFixture.WczytajZamowienie("DUP/2"), nipZKreskami, globalne);
+            Assert.False(Przygotuj(SferaFixture.WczytajZamowienie("DUP/2"), nipZKreskami, globalne));
+
             klient.ObslugaDuplikatow = new Duplikaty { CzyWczytywacDuplikaty = true, CzyOznaczacDuplikaty = true, FlagaDuplikatu = "Duplikat EDI" };
             klient.DeliveryPoint.UstawienieNaDokumencie = NexoKontrahentaNaDokumencie.odbiorca;
             DocumentOrder zDostawa = SferaFixture.WczytajZamowienie("DUP/1");
@@ -117,10 +122,14 @@ namespace i_OrderFromEDI_nexo.Tests
         {
             OrderSetingsKlienta klient = SferaFixture.UstawieniaKlienta(null);
             klient.CzyDodacUJDlaBrakTowaru = true;
+            DocumentOrder zamowienie = SferaFixture.WczytajZamowienie("BEZNIP/1");
+            zamowienie.OrderParties.DeliveryPoint = new PomocneECOD.OrderClass.DeliveryPoint { ILN = "5900000000017" };
+            zamowienie.OrderParties.UltimateCustomer = new PomocneECOD.OrderClass.UltimateCustomer { ILN = "5900000000666" };
 
-            DokumentZK zk = Importuj(SferaFixture.WczytajZamowienie("BEZNIP/1"), klient, SferaFixture.UstawieniaGlobalne());
+            DokumentZK zk = Importuj(zamowienie, klient, SferaFixture.UstawieniaGlobalne());
 
             Assert.Equal("MAG", zk.Magazyn.Symbol);
+            Assert.Same(sfera.Sklep, zk.Odbiorca);
             Assert.Equal("TOWAR", zk.KategoriaDokumentu.Nazwa);
             Assert.Equal("Dostawa rano", zk.Uwagi);
             Assert.Equal(new[] { "MLEKO", "CHLEB" }, zk.Pozycje.Select(x => x.Asortyment.Symbol));
@@ -129,7 +138,7 @@ namespace i_OrderFromEDI_nexo.Tests
         }
 
         [Fact]
-        public void DodajPozycje_WyszukiwaniePoSymboluSzukaKazdaLinie()
+        public void DodajPozycje_KazdaLiniaMaWlasneWyszukiwanieIUwagi()
         {
             OrderSetingsKlienta klient = SferaFixture.UstawieniaKlienta("1234563218");
             klient.WyszukajTowarPo = NexoRozpoznajTowarPo.Symbol;
@@ -140,6 +149,19 @@ namespace i_OrderFromEDI_nexo.Tests
             DokumentZK zk = Importuj(zamowienie, klient, SferaFixture.UstawieniaGlobalne());
 
             Assert.Equal(new[] { "CHLEB", "MLEKO" }, zk.Pozycje.Select(x => x.Asortyment.Symbol));
+
+            OrderSetingsKlienta poPolach = SferaFixture.UstawieniaKlienta("1234563218");
+            poPolach.BuyerItemCode.PoleWlasne = "KodKlienta";
+            poPolach.SupplierItemCode.PoleWlasne = "KodKlienta";
+            DocumentOrder zKodami = SferaFixture.WczytajZamowienie("KOD/1");
+            zKodami.OrderLines.Line.RemoveAt(2);
+            zKodami.OrderLines.Line[0].LineItem = new PomocneECOD.OrderClass.LineItem { EAN = "0000000000000", BuyerItemCode = "K-77", SupplierItemCode = "S-1", OrderedQuantity = "1", Remarks = "R1" };
+            zKodami.OrderLines.Line[1].LineItem.Remarks = "R2";
+
+            DokumentZK zk2 = Importuj(zKodami, poPolach, SferaFixture.UstawieniaGlobalne());
+
+            Assert.Equal(new[] { "MLEKO", "CHLEB" }, zk2.Pozycje.Select(x => x.Asortyment.Symbol));
+            Assert.Equal(new[] { "R1 BuyerItemCode K-77\n SupplierItemCode S-1\n", "R2" }, zk2.Pozycje.Select(x => x.Opis));
         }
 
         [Fact]
