@@ -12,9 +12,9 @@ namespace Pomocne
     {
         public static string ConvertXHTMLEntities(string input)
         {
-            input = input.Replace("&amp;", "amp_token");
+            input = input.Replace("&amp;", "\0");
             input = input.Replace("&", "&amp;");
-            input = input.Replace("amp_token", "&amp;");
+            input = input.Replace("\0", "&amp;");
             input = input.Replace("<", "&lt;");
 
             input = input.Replace(">", "&gt;");

@@ -124,7 +124,7 @@ namespace i_OrderFromEDI_nexo
               using (SqlConnection conn = new SqlConnection(Szyfrowanie.Deszyfrujv2(global::i_OrderFromEDI_nexo.Properties.Settings.Default.Conn)))
               {
 
-                string query = "SELECT Wartosc FROM [dbo].[__welrobex_Parametry] WHERE id_usera = @idUsera AND Aplikacja = @aplikacja";
+                string query = "SELECT Wartosc FROM [dbo].[__welrobex_Parametry] WHERE id_usera = @idUsera AND Aplikacja = @aplikacja AND Nazwa != 'OrderGlobalSetings'";
 
                 conn.Open();
                 using (SqlCommand command = new SqlCommand(query, conn))

@@ -13,6 +13,7 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -54,10 +55,19 @@ namespace i_OrderFromEDI_nexo
         /// </summary>
         private bool petla = true;
         /// <summary>
+        /// Number of the loop begun by the last Start, so that a loop still waiting after Stop
+        /// does not go on once Start has begun a new one.
+        /// </summary>
+        private int nrOstatniejPetli;
+        /// <summary>
         /// While true, closing asks whether to keep running in the tray. ExitApplication clears it
         /// so that its own Close is neither hidden nor cancelled.
         /// </summary>
         private bool closeApp = true;
+        /// <summary>
+        /// The tray icon of this window, removed when the window closes.
+        /// </summary>
+        private System.Windows.Forms.NotifyIcon ni;
 
         /// <summary>
         /// Builds the starting UI state from stored settings and the license record. Start stays
@@ -138,7 +148,7 @@ namespace i_OrderFromEDI_nexo
                 else { radMenuPolacz.IsEnabled = false; }
                 // The tray icon is the only way back to a window hidden by choosing to run in the
                 // background.
-                System.Windows.Forms.NotifyIcon ni = new System.Windows.Forms.NotifyIcon();
+                ni = new System.Windows.Forms.NotifyIcon();
                 ni.Icon = Properties.Resources.welrobex;
                 ni.Visible = true;
                 ni.Text = "i-OrderFromEDI nexo";
@@ -263,7 +273,7 @@ namespace i_OrderFromEDI_nexo
             }
             catch (Exception ex)
             {
-                RadWindow.Alert(new DialogParameters { Content = "Błąd podczas uruchamiana aplikacji. " + ex.Message, Header = "Błąd" });
+                Application.Current.Dispatcher.Invoke((Action)(() => RadWindow.Alert(new DialogParameters { Content = "Błąd podczas uruchamiana aplikacji. " + ex.Message, Header = "Błąd" })));
 
             }
         }
@@ -633,6 +643,7 @@ namespace i_OrderFromEDI_nexo
 
                 // Default interval of 3,600,000 ms, which is 60 minutes.
                 int czasOczekiwania = 3600000;
+                int nrPetli = Interlocked.Increment(ref nrOstatniejPetli);
                 petla = true;
                 while (petla)
                 {
@@ -646,7 +657,8 @@ namespace i_OrderFromEDI_nexo
                     await Task.Delay(czasOczekiwania);
                     // Also stops the loop once the license expires, without changing the status
                     // text.
-                    if (petla && SprawdzLicencje(false))
+                    // A loop that a later Start has replaced ends here too.
+                    if (petla && nrPetli == nrOstatniejPetli && SprawdzLicencje(false))
                     { }
                     else break;
                 }
@@ -771,17 +783,17 @@ namespace i_OrderFromEDI_nexo
 
                                             if (ustawienia.ObslugaWczytania.CzyKopiowac && ustawienia.ObslugaWczytania.NazwaFolderu != null && ustawienia.ObslugaWczytania.CzyZmieniacRozszerzenie && ustawienia.ObslugaWczytania.RozszerzeniePliku != null)
                                             {
-                                                // Replace is case-sensitive and changes every
-                                                // occurrence. With ".done", "zam.xml" becomes
-                                                // "zam.done", while "zam.XML" keeps its name.
-                                                string nazwa = ListaPlikow[i].ToString().Replace(".xml", ustawienia.ObslugaWczytania.RozszerzeniePliku);
+                                                // Replace ignores case and changes every
+                                                // occurrence. With ".done", both "zam.xml" and
+                                                // "zam.XML" become "zam.done".
+                                                string nazwa = Regex.Replace(ListaPlikow[i].ToString(), "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
                                                 File.Move(path, Properties.Settings.Default.Archiwum + "\\" + nazwa);
                                                 zakonczono = true;
 
                                             }
                                             if (!ustawienia.ObslugaWczytania.CzyKopiowac && ustawienia.ObslugaWczytania.CzyZmieniacRozszerzenie && ustawienia.ObslugaWczytania.RozszerzeniePliku != null)
                                             {
-                                                string nazwa = ListaPlikow[i].ToString().Replace(".xml", ustawienia.ObslugaWczytania.RozszerzeniePliku);
+                                                string nazwa = Regex.Replace(ListaPlikow[i].ToString(), "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
                                                 File.Move(path, Properties.Settings.Default.Zrodlo + "\\" + nazwa);
                                                 zakonczono = true;
                                             }
@@ -835,13 +847,13 @@ namespace i_OrderFromEDI_nexo
 
                                             if (ustawienia.ObslugaWczytania.CzyKopiowac && ustawienia.ObslugaWczytania.NazwaFolderu != null && ustawienia.ObslugaWczytania.CzyZmieniacRozszerzenie && ustawienia.ObslugaWczytania.RozszerzeniePliku != null)
                                             {
-                                                string nazwa = ListaPlikow[i].ToString().Replace(".xml", ustawienia.ObslugaWczytania.RozszerzeniePliku);
+                                                string nazwa = Regex.Replace(ListaPlikow[i].ToString(), "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
                                                 File.Move(path, Properties.Settings.Default.Archiwum + "\\" + nazwa);
                                                 zakonczono = true;
                                             }
                                             if (!ustawienia.ObslugaWczytania.CzyKopiowac && ustawienia.ObslugaWczytania.CzyZmieniacRozszerzenie && ustawienia.ObslugaWczytania.RozszerzeniePliku != null)
                                             {
-                                                string nazwa = ListaPlikow[i].ToString().Replace(".xml", ustawienia.ObslugaWczytania.RozszerzeniePliku);
+                                                string nazwa = Regex.Replace(ListaPlikow[i].ToString(), "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
                                                 File.Move(path, Properties.Settings.Default.Zrodlo + "\\" + nazwa);
                                                 zakonczono = true;
                                             }
@@ -879,7 +891,7 @@ namespace i_OrderFromEDI_nexo
                                 // up again.
                                 if (!zakonczono)
                                 {
-                                    string nazwa = ListaPlikow[i].ToString().Replace(".xml", ".USZKODZONY");
+                                    string nazwa = Regex.Replace(ListaPlikow[i].ToString(), "\\.xml", ".USZKODZONY", RegexOptions.IgnoreCase);
                                     // An exception here is not caught per file. It ends the whole
                                     // pass in the outer catch, and the summary status is not set.
                                     File.Move(path, Properties.Settings.Default.Zrodlo + "\\" + nazwa);
@@ -1023,7 +1035,7 @@ namespace i_OrderFromEDI_nexo
                     {
                         OrderSetingsGlobal ustawienia = JsonConvert.DeserializeObject<OrderSetingsGlobal>(Szyfrowanie.Deszyfrujv2(result));
                         Properties.Settings.Default.Zrodlo = ustawienia.SciezkaZamowien;
-                        if (!(ustawienia.ObslugaWczytania.NazwaFolderu != "{}" || Directory.Exists(ustawienia.ObslugaWczytania.NazwaFolderu)))
+                        if (!string.IsNullOrEmpty(ustawienia.ObslugaWczytania.NazwaFolderu) && ustawienia.ObslugaWczytania.NazwaFolderu != "{}" && !Directory.Exists(ustawienia.ObslugaWczytania.NazwaFolderu))
                         {
                             Directory.CreateDirectory(ustawienia.ObslugaWczytania.NazwaFolderu);
                         }
@@ -1190,6 +1202,7 @@ namespace i_OrderFromEDI_nexo
                     RadWindow radWin = RadWindow.GetParentRadWindow(this);
                     win.ShowInTaskbar = true;
                     win.Title = mainWindow.Header.ToString();
+                    win.Closed += (s, a) => { if (ni != null) ni.Dispose(); };
                 }
                 await Task.Run(() =>
                 {
@@ -1205,12 +1218,12 @@ namespace i_OrderFromEDI_nexo
         }
         /// <summary>
         /// Yes hides the window to the tray and cancels the close. No closes it for good. With
-        /// closeApp false, as set by ExitApplication, nothing is hidden or cancelled and the close
-        /// goes ahead.
+        /// closeApp false, as set by ExitApplication, nothing is asked, hidden or cancelled and the
+        /// close goes ahead.
         /// </summary>
         private void mainWindow_PreviewClosed(object sender, WindowPreviewClosedEventArgs e)
         {
-            if (!CzyZamknieto)
+            if (!CzyZamknieto && closeApp)
             {
                 var Odpowiedz = MessageBox.Show("Czy chcesz aby aplikacja działała w tle?", "Zamykanie", MessageBoxButton.YesNo);
                 if (Odpowiedz == MessageBoxResult.Yes)

@@ -115,9 +115,9 @@ namespace i_OrderFromEDI_nexo
                 string stan = "";
                 using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
                 {
-                    // Unlike the shared lookup, there is no Nazwa filter; any row for this
-                    // id_usera and application matches.
-                    string query = "SELECT Wartosc FROM [dbo].[__welrobex_Parametry] WHERE id_usera = @idUsera AND Aplikacja = @aplikacja";
+                    // Any row for this id_usera and application matches, except the shared
+                    // settings row, which is written with id_usera 1.
+                    string query = "SELECT Wartosc FROM [dbo].[__welrobex_Parametry] WHERE id_usera = @idUsera AND Aplikacja = @aplikacja AND Nazwa != 'OrderGlobalSetings'";
                     conn.Open();
                     using (SqlCommand command = new SqlCommand(query, conn))
                     {
@@ -208,7 +208,7 @@ namespace i_OrderFromEDI_nexo
             catch (Exception e)
             {
                 string blad = e.Message;
-
+                MessageBox.Show("Błąd wczytania ustawień klienta: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         /// <summary>
@@ -219,7 +219,7 @@ namespace i_OrderFromEDI_nexo
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
           
-            // Any exception reaching this catch is ignored and leaves the window open with nothing
+            // Any exception reaching this catch is shown and leaves the window open with nothing
             // further saved.
             try
             {
@@ -253,25 +253,29 @@ namespace i_OrderFromEDI_nexo
                             // outer catch ends this block without touching the database.
                             if (global.StartZWindows)
                             {
-                                RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                                try
+                                using (RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
                                 {
-                                    // The delete fails when the value does not exist yet; that
-                                    // failure is swallowed so the first enable still reaches
-                                    // SetValue.
-                                    key.DeleteValue("welrobex wczytywanie zamowien");
+                                    try
+                                    {
+                                        // The delete fails when the value does not exist yet; that
+                                        // failure is swallowed so the first enable still reaches
+                                        // SetValue.
+                                        key.DeleteValue("welrobex wczytywanie zamowien");
+                                    }
+                                    catch(Exception) { }
+                                    // Stores the path of this assembly, so moving the program requires
+                                    // saving again to update it.
+                                    key.SetValue("welrobex wczytywanie zamowien", Assembly.GetExecutingAssembly().Location.ToString());
                                 }
-                                catch(Exception) { }
-                                // Stores the path of this assembly, so moving the program requires
-                                // saving again to update it.
-                                key.SetValue("welrobex wczytywanie zamowien", Assembly.GetExecutingAssembly().Location.ToString());
                             }
                             else
                             {
                                 try
                                 {
-                                    RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                                    key.DeleteValue("welrobex wczytywanie zamowien");
+                                    using (RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                                    {
+                                        key.DeleteValue("welrobex wczytywanie zamowien");
+                                    }
                                 }
                                 catch(Exception) { }
                             }                           
@@ -307,6 +311,8 @@ namespace i_OrderFromEDI_nexo
                                 catch (SqlException e1)
                                 {
                                     string blad = e1.Message;
+                                    MessageBox.Show("Błąd zapisu ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    return;
                                 }
                             }
                             string serializeGlobal = "";
@@ -318,9 +324,8 @@ namespace i_OrderFromEDI_nexo
                             {
                                 string wynik = ex.ToString();
                                 MessageBox.Show("Wystąpił błąd podczas serializacji ustawień globalnych \"serializeGlobal\"");
-                                // Rethrowing reaches the method's empty outer catch, so the window
-                                // stays open and nothing is written.
-                                throw;
+                                // Returning leaves the window open with nothing written.
+                                return;
                             }
                             
                             // Convert.ToInt32 is only reached for a non-empty, all-digit id. A
@@ -349,10 +354,11 @@ namespace i_OrderFromEDI_nexo
                                             catch (SqlException ex)
                                             {
                                                 string blad = ex.Message;
+                                                MessageBox.Show("Błąd zapisu ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                                return;
                                             }
-                                            // The local copy is written even if the UPDATE threw,
-                                            // because the SqlException is swallowed above. The
-                                            // database and GlobalSettings can therefore differ.
+                                            // The local copy is written only after the UPDATE
+                                            // succeeded.
                                             Properties.Settings.Default.GlobalSettings = serializeGlobalEndoded;
                                             Properties.Settings.Default.Save();
                                         }
@@ -388,14 +394,16 @@ namespace i_OrderFromEDI_nexo
                                     catch (SqlException ex)
                                     {
                                         string blad = ex.Message;
+                                        MessageBox.Show("Błąd zapisu ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        return;
                                     }
                                     Properties.Settings.Default.GlobalSettings = serializeGlobalEndoded;
                                     Properties.Settings.Default.Save();
                                 }
                             }
                         }
-                        // Reached even when the UPDATE or INSERT failed, since SQL errors are
-                        // swallowed.
+                        // A failed lookup, UPDATE or INSERT shows its error and returns before
+                        // this, so the window stays open.
                         ustawieniaWindow.Close();
                     }
                 }
@@ -416,7 +424,7 @@ namespace i_OrderFromEDI_nexo
                         string stan = "";
                         using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
                         {
-                            string query = "SELECT id_parametru FROM [dbo].[__welrobex_Parametry] WHERE Aplikacja = @aplikacja AND id_usera = @idUsera ";
+                            string query = "SELECT id_parametru FROM [dbo].[__welrobex_Parametry] WHERE Aplikacja = @aplikacja AND id_usera = @idUsera AND Nazwa != 'OrderGlobalSetings' ";
                             conn.Open();
                             using (SqlCommand command = new SqlCommand(query, conn))
                             {
@@ -439,6 +447,8 @@ namespace i_OrderFromEDI_nexo
                                 catch (SqlException e1)
                                 {
                                     string blad = e1.Message;
+                                    MessageBox.Show("Błąd zapisu ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    return;
                                 }
                             }
 
@@ -465,6 +475,8 @@ namespace i_OrderFromEDI_nexo
                                             catch (SqlException ex)
                                             {
                                                 string s = ex.Message;
+                                                MessageBox.Show("Błąd zapisu ustawień: " + s, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                                return;
                                             }
                                         }
                                     }
@@ -513,17 +525,21 @@ namespace i_OrderFromEDI_nexo
                                     catch (SqlException ex)
                                     {
                                         string s = ex.Message;
+                                        MessageBox.Show("Błąd zapisu ustawień: " + s, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        return;
                                     }
                                 }
                             }
                         }
-                        // Closes after the database step regardless of SQL errors.
+                        // Closes after the database step. An SQL error shows its message and
+                        // returns before this.
                         ustawieniaWindow.Close();
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("Błąd zapisu ustawień: " + ex.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
             }
            
         }  
@@ -535,8 +551,7 @@ namespace i_OrderFromEDI_nexo
         private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
             
-            // Any exception not caught inside ends the handler silently and leaves the window
-            // open.
+            // Any exception not caught inside is shown and leaves the window open.
             try
             {
                 if (!lokalnie)
@@ -566,6 +581,8 @@ namespace i_OrderFromEDI_nexo
                             catch (SqlException e1)
                             {
                                 string blad = e1.Message;
+                                MessageBox.Show("Błąd usuwania ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                return;
                             }
                         }
                         string serializeGlobal = JsonConvert.SerializeObject(global);
@@ -589,6 +606,8 @@ namespace i_OrderFromEDI_nexo
                                         catch (SqlException ex)
                                         {
                                             string blad = ex.Message;
+                                            MessageBox.Show("Błąd usuwania ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                            return;
                                         }
                                         // The string "0" is what GlobalSettings holds after a
                                         // delete, not an empty string.
@@ -616,19 +635,18 @@ namespace i_OrderFromEDI_nexo
                     }
                     else
                     {
-                        // The row to delete is found through the contractor matched on the NIP now
-                        // in the grid. It does not use _idWybranegoKlienta, so editing NIP before
-                        // deleting changes which customer's row is removed.
+                        // The NIP now in the grid must belong to a contractor, but the row removed
+                        // is always the one of the customer this window was opened for.
                         Podmiot kontrahenci = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(local.NIP, NexoRozpoznajKontrahentaPo.NIP);
                         if (kontrahenci.NIP != null)
                         {
-                            int IDuser = kontrahenci.Id;
+                            int IDuser = _idWybranegoKlienta;
                             string nazwa = kontrahenci.NazwaSkrocona;
                             string nip2 = kontrahenci.NIP;
                             string stan = "";
                             using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
                             {
-                                string query = "SELECT id_parametru FROM [dbo].[__welrobex_Parametry] WHERE Aplikacja = @aplikacja AND id_usera = @idUsera ";
+                                string query = "SELECT id_parametru FROM [dbo].[__welrobex_Parametry] WHERE Aplikacja = @aplikacja AND id_usera = @idUsera AND Nazwa != 'OrderGlobalSetings' ";
                                 conn.Open();
                                 using (SqlCommand command = new SqlCommand(query, conn))
                                 {
@@ -651,6 +669,8 @@ namespace i_OrderFromEDI_nexo
                                     catch (SqlException e1)
                                     {
                                         string blad = e1.Message;
+                                        MessageBox.Show("Błąd usuwania ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        return;
                                     }
                                 }
                                 // Only the database row is removed; LocalSettings is not changed
@@ -675,6 +695,8 @@ namespace i_OrderFromEDI_nexo
                                                 catch (SqlException ex)
                                                 {
                                                     string blad = ex.Message;
+                                                    MessageBox.Show("Błąd usuwania ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                                    return;
                                                 }
                                             }
                                         }
@@ -694,7 +716,10 @@ namespace i_OrderFromEDI_nexo
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Błąd usuwania ustawień: " + ex.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
            
         }
     }
