@@ -205,7 +205,6 @@ namespace i_OrderFromEDI_nexo
                 // Created before anything that may log, including the duplicate check called
                 // further down.
                 listaBledow = new List<string>();
-                var _ZamowieniaOdKlientow = Sfera.PodajObiektTypu<InsERT.Moria.Dokumenty.Logistyka.IZamowieniaOdKlientow>();
 
                 #region  kreacja
 
@@ -258,10 +257,10 @@ namespace i_OrderFromEDI_nexo
                 if (globalSettings != null && globalSettings.ObslugaWyszukiwania != null && globalSettings.ObslugaWyszukiwania.PoleWlasne != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != "")
                 {
 
-                    // iloveyou stays true when ILN checking is off. With checking on, it is true
+                    // czyZgodnyILN stays true when ILN checking is off. With checking on, it is true
                     // only if a configured ILN exists and equals the seller ILN in the message.
                     // Orders addressed to another seller are refused.
-                    bool iloveyou = true;
+                    bool czyZgodnyILN = true;
 
                     if (globalSettings.ILNPodmiotu.CzySprawdzacILN)
                     {
@@ -271,20 +270,20 @@ namespace i_OrderFromEDI_nexo
                             // be present here, otherwise the outer catch ends the call with false.
                             if (orderParties.Seller.ILN == globalSettings.ILNPodmiotu.ILN)
                             {
-                                iloveyou = true;
+                                czyZgodnyILN = true;
                             }
                             else
                             {
-                                iloveyou = false;
+                                czyZgodnyILN = false;
                             }                                
                         }
                         else
                         {
-                            iloveyou = false;
+                            czyZgodnyILN = false;
                         }
                     }
 
-                    if(iloveyou)
+                    if(czyZgodnyILN)
                     {
                         // localSettings is read here without a null test. Null settings throw at
                         // this point and the call returns false through the outer catch. A
@@ -1087,7 +1086,7 @@ namespace i_OrderFromEDI_nexo
                                                 listaBledow.Add("<Magazyn> Błąd : " + e.Message + " \n");
                                             }
                                             #endregion
-                                            #region OrderHeader.Kasylikacja
+                                            #region OrderHeader.Klasyfikacja
                                             try
                                             {
                                                 // The category is matched by exact name. An empty
@@ -1158,19 +1157,19 @@ namespace i_OrderFromEDI_nexo
                                                         // Only settings values whose names read nip, nazwa
                                                         // or pw start a search. Any other mode goes straight
                                                         // to the NIP fallback.
-                                                        string ZnajdijkaKontrahentaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                        string ZnajdzKontrahentaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                        if (ZnajdijkaKontrahentaPo.ToLower() == "nip" && orderParties.Buyer.TaxID != null)
+                                                        if (ZnajdzKontrahentaPo.ToLower() == "nip" && orderParties.Buyer.TaxID != null)
                                                         {
-                                                            KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.TaxID, ZnajdijkaKontrahentaPo);
+                                                            KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.TaxID, ZnajdzKontrahentaPo);
                                                         }
 
-                                                        if (ZnajdijkaKontrahentaPo.ToLower() == "nazwa" && orderParties.Buyer.Name != null)
+                                                        if (ZnajdzKontrahentaPo.ToLower() == "nazwa" && orderParties.Buyer.Name != null)
                                                         {
-                                                            KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.Name, ZnajdijkaKontrahentaPo);
+                                                            KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.Name, ZnajdzKontrahentaPo);
                                                         }
 
-                                                        if (ZnajdijkaKontrahentaPo.ToLower() == "pw" && orderParties.Buyer.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                        if (ZnajdzKontrahentaPo.ToLower() == "pw" && orderParties.Buyer.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                         {
                                                             KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                         }
@@ -1236,19 +1235,19 @@ namespace i_OrderFromEDI_nexo
                                                     {
                                                         listaBledow.Add("<Invoicee> Nie znaleziono po ILN: " + orderParties.Invoicee.ILN + "</Invoicee>");
 
-                                                        string ZnajdijkaPlatnikaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                        string ZnajdzPlatnikaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                        if (ZnajdijkaPlatnikaPo.ToLower() == "nip" && orderParties.Invoicee.TaxID != null)
+                                                        if (ZnajdzPlatnikaPo.ToLower() == "nip" && orderParties.Invoicee.TaxID != null)
                                                         {
-                                                            Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.TaxID, ZnajdijkaPlatnikaPo);
+                                                            Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.TaxID, ZnajdzPlatnikaPo);
                                                         }
 
-                                                        if (ZnajdijkaPlatnikaPo.ToLower() == "nazwa" && orderParties.Invoicee.Name != null)
+                                                        if (ZnajdzPlatnikaPo.ToLower() == "nazwa" && orderParties.Invoicee.Name != null)
                                                         {
-                                                            Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.Name, ZnajdijkaPlatnikaPo);
+                                                            Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.Name, ZnajdzPlatnikaPo);
                                                         }
 
-                                                        if (ZnajdijkaPlatnikaPo.ToLower() == "pw" && orderParties.Invoicee.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                        if (ZnajdzPlatnikaPo.ToLower() == "pw" && orderParties.Invoicee.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                         {
                                                             Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                         }
@@ -1277,7 +1276,7 @@ namespace i_OrderFromEDI_nexo
                                                 }
                                             }
                                             #endregion
-                                            #region OrderParties.DelivertyPoint
+                                            #region OrderParties.DeliveryPoint
                                             // With a DeliveryPoint setting present, a null lookup
                                             // result throws when NIP is read. The section then
                                             // logs it, and the address, the delivery method and
@@ -1296,19 +1295,19 @@ namespace i_OrderFromEDI_nexo
 
                                                     if (MiejsceDostawy == null)
                                                     {
-                                                        string ZnajdijkaMiejsceDostawyPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                        string ZnajdzMiejsceDostawyPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                        if (ZnajdijkaMiejsceDostawyPo.ToLower() == "nazwa" && orderParties.DeliveryPoint.Name != null)
+                                                        if (ZnajdzMiejsceDostawyPo.ToLower() == "nazwa" && orderParties.DeliveryPoint.Name != null)
                                                         {
-                                                            MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.Name, ZnajdijkaMiejsceDostawyPo);
+                                                            MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.Name, ZnajdzMiejsceDostawyPo);
                                                         }
 
-                                                        if (ZnajdijkaMiejsceDostawyPo.ToLower() == "pw" && orderParties.DeliveryPoint.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                        if (ZnajdzMiejsceDostawyPo.ToLower() == "pw" && orderParties.DeliveryPoint.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                         {
                                                             MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                         }
                                                         
-                                                        if(ZnajdijkaMiejsceDostawyPo.ToLower() == "nip" && orderParties.DeliveryPoint.TaxID != null && orderParties.DeliveryPoint.Name != null)
+                                                        if(ZnajdzMiejsceDostawyPo.ToLower() == "nip" && orderParties.DeliveryPoint.TaxID != null && orderParties.DeliveryPoint.Name != null)
                                                         {
                                                             MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.TaxID, orderParties.DeliveryPoint.Name, NexoRozpoznajKontrahentaPo.NIP_I_Nazwa_Skrocona);
                                                         }
@@ -1374,14 +1373,14 @@ namespace i_OrderFromEDI_nexo
 
                                                     if (OstatecznyOdbiorca == null)
                                                     {
-                                                        string ZnajdijkaOstatecznyOdbiorcaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                        string ZnajdzOstatecznyOdbiorcaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                        if (ZnajdijkaOstatecznyOdbiorcaPo.ToLower() == "nazwa" && orderParties.UltimateCustomer.Name != null)
+                                                        if (ZnajdzOstatecznyOdbiorcaPo.ToLower() == "nazwa" && orderParties.UltimateCustomer.Name != null)
                                                         {
-                                                            OstatecznyOdbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.UltimateCustomer.Name, ZnajdijkaOstatecznyOdbiorcaPo);
+                                                            OstatecznyOdbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.UltimateCustomer.Name, ZnajdzOstatecznyOdbiorcaPo);
                                                         }
 
-                                                        if (ZnajdijkaOstatecznyOdbiorcaPo.ToLower() == "pw" && orderParties.UltimateCustomer.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                        if (ZnajdzOstatecznyOdbiorcaPo.ToLower() == "pw" && orderParties.UltimateCustomer.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                         {
                                                             OstatecznyOdbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.UltimateCustomer.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                         }
@@ -1418,19 +1417,19 @@ namespace i_OrderFromEDI_nexo
                                                     {
                                                         listaBledow.Add("<OrderedBy> Nie znaleziono po ILN: " + orderParties.OrderedBy.ILN + "</OrderedBy>");
 
-                                                        string ZnajdijkaOsobySkladajacejZamowienie = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                        string ZnajdzOsobySkladajacejZamowienie = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                        if (ZnajdijkaOsobySkladajacejZamowienie.ToLower() == "nip" && orderParties.OrderedBy.TaxID != null)
+                                                        if (ZnajdzOsobySkladajacejZamowienie.ToLower() == "nip" && orderParties.OrderedBy.TaxID != null)
                                                         {
-                                                            OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.TaxID, ZnajdijkaOsobySkladajacejZamowienie);
+                                                            OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.TaxID, ZnajdzOsobySkladajacejZamowienie);
                                                         }
 
-                                                        if (ZnajdijkaOsobySkladajacejZamowienie.ToLower() == "nazwa" && orderParties.OrderedBy.Name != null)
+                                                        if (ZnajdzOsobySkladajacejZamowienie.ToLower() == "nazwa" && orderParties.OrderedBy.Name != null)
                                                         {
-                                                            OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.Name, ZnajdijkaOsobySkladajacejZamowienie);
+                                                            OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.Name, ZnajdzOsobySkladajacejZamowienie);
                                                         }
 
-                                                        if (ZnajdijkaOsobySkladajacejZamowienie.ToLower() == "pw" && orderParties.OrderedBy.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                        if (ZnajdzOsobySkladajacejZamowienie.ToLower() == "pw" && orderParties.OrderedBy.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                         {
                                                             OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                         }
@@ -1481,19 +1480,19 @@ namespace i_OrderFromEDI_nexo
                                                         {
                                                             listaBledow.Add("<Sender> Nie znaleziono po ILN: " + orderParties.Sender.ILN + "</Sender>");
 
-                                                            string ZnajdijkaNadawcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                            string ZnajdzNadawcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                            if (ZnajdijkaNadawcePo.ToLower() == "nip" && orderParties.Sender.TaxID != null)
+                                                            if (ZnajdzNadawcePo.ToLower() == "nip" && orderParties.Sender.TaxID != null)
                                                             {
-                                                                Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.TaxID, ZnajdijkaNadawcePo);
+                                                                Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.TaxID, ZnajdzNadawcePo);
                                                             }
 
-                                                            if (ZnajdijkaNadawcePo.ToLower() == "nazwa" && orderParties.Sender.Name != null)
+                                                            if (ZnajdzNadawcePo.ToLower() == "nazwa" && orderParties.Sender.Name != null)
                                                             {
-                                                                Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.Name, ZnajdijkaNadawcePo);
+                                                                Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.Name, ZnajdzNadawcePo);
                                                             }
 
-                                                            if (ZnajdijkaNadawcePo.ToLower() == "pw" && orderParties.Sender.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                            if (ZnajdzNadawcePo.ToLower() == "pw" && orderParties.Sender.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                             {
                                                                 Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                             }
@@ -1528,19 +1527,19 @@ namespace i_OrderFromEDI_nexo
                                                     {
                                                         listaBledow.Add("<Receiver> Nie znaleziono po ILN: " + orderParties.Receiver.ILN + "</Receiver>");
 
-                                                        string ZnajdijkaOdbiorcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                        string ZnajdzOdbiorcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                        if (ZnajdijkaOdbiorcePo.ToLower() == "nip" && orderParties.Receiver.TaxID != null)
+                                                        if (ZnajdzOdbiorcePo.ToLower() == "nip" && orderParties.Receiver.TaxID != null)
                                                         {
-                                                            Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.TaxID, ZnajdijkaOdbiorcePo);
+                                                            Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.TaxID, ZnajdzOdbiorcePo);
                                                         }
 
-                                                        if (ZnajdijkaOdbiorcePo.ToLower() == "nazwa" && orderParties.Receiver.Name != null)
+                                                        if (ZnajdzOdbiorcePo.ToLower() == "nazwa" && orderParties.Receiver.Name != null)
                                                         {
-                                                            Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.Name, ZnajdijkaOdbiorcePo);
+                                                            Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.Name, ZnajdzOdbiorcePo);
                                                         }
 
-                                                        if (ZnajdijkaOdbiorcePo.ToLower() == "pw" && orderParties.Receiver.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                        if (ZnajdzOdbiorcePo.ToLower() == "pw" && orderParties.Receiver.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                         {
                                                             Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                         }
@@ -1576,9 +1575,9 @@ namespace i_OrderFromEDI_nexo
                                             var flagiManager = Sfera.PodajObiektTypu<InsERT.Moria.Flagi.IFlagiWlasne>();
                                             // Own flags are matched by exact name, and the first
                                             // match is used.
-                                            var Flaga = flagiManager.Dane.Wszystkie().Where(x => x.Nazwa == localSettings.ObslugaDuplikatow.FlagaDuplikatu).FirstOrDefault();
+                                            var flagaDuplikatu = flagiManager.Dane.Wszystkie().Where(x => x.Nazwa == localSettings.ObslugaDuplikatow.FlagaDuplikatu).FirstOrDefault();
                                            
-                                            if(Flaga == null)
+                                            if(flagaDuplikatu == null)
                                             {
                                                 // A flag that does not exist yet is created and
                                                 // saved before the document refers to it, so the
@@ -1599,7 +1598,7 @@ namespace i_OrderFromEDI_nexo
                                                 }
                                             }else
                                             {
-                                                Zamowienie.Dokument.FlagaWlasna = Flaga;
+                                                Zamowienie.Dokument.FlagaWlasna = flagaDuplikatu;
                                             }
 
                                         }
@@ -2321,7 +2320,7 @@ namespace i_OrderFromEDI_nexo
                                             listaBledow.Add("<Magazyn> Błąd : " + e.Message + " \n");
                                         }
                                         #endregion
-                                        #region OrderHeader.Kasylikacja
+                                        #region OrderHeader.Klasyfikacja
                                         try
                                         {
                                             if (localSettings.Kategoria != null && localSettings.Kategoria.Length > 0)
@@ -2380,21 +2379,21 @@ namespace i_OrderFromEDI_nexo
                                                 {
                                                     listaBledow.Add("<Buyer> Nie znaleziono po ILN: " + orderParties.Buyer.ILN + "</Buyer>");
 
-                                                    string ZnajdijkaKontrahentaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                    string ZnajdzKontrahentaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                    if (ZnajdijkaKontrahentaPo.ToLower() == "nip" && orderParties.Buyer.TaxID != null)
+                                                    if (ZnajdzKontrahentaPo.ToLower() == "nip" && orderParties.Buyer.TaxID != null)
                                                     {
                                                         KontrahentZamawiajacy = new Podmiot();
-                                                        KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.TaxID, ZnajdijkaKontrahentaPo);
+                                                        KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.TaxID, ZnajdzKontrahentaPo);
                                                     }
 
-                                                    if (ZnajdijkaKontrahentaPo.ToLower() == "nazwa" && orderParties.Buyer.Name != null)
+                                                    if (ZnajdzKontrahentaPo.ToLower() == "nazwa" && orderParties.Buyer.Name != null)
                                                     {
                                                         KontrahentZamawiajacy = new Podmiot();
-                                                        KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.Name, ZnajdijkaKontrahentaPo);
+                                                        KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.Name, ZnajdzKontrahentaPo);
                                                     }
 
-                                                    if (ZnajdijkaKontrahentaPo.ToLower() == "pw" && orderParties.Buyer.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                    if (ZnajdzKontrahentaPo.ToLower() == "pw" && orderParties.Buyer.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                     {
                                                         KontrahentZamawiajacy = new Podmiot();
                                                         KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
@@ -2454,19 +2453,19 @@ namespace i_OrderFromEDI_nexo
                                                     Platnik = new Podmiot();
                                                     listaBledow.Add("<Invoicee> Nie znaleziono po ILN: " + orderParties.Invoicee.ILN + "</Invoicee>");
 
-                                                    string ZnajdijkaPlatnikaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                    string ZnajdzPlatnikaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                    if (ZnajdijkaPlatnikaPo.ToLower() == "nip" && orderParties.Invoicee.TaxID != null)
+                                                    if (ZnajdzPlatnikaPo.ToLower() == "nip" && orderParties.Invoicee.TaxID != null)
                                                     {
-                                                        Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.TaxID, ZnajdijkaPlatnikaPo);
+                                                        Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.TaxID, ZnajdzPlatnikaPo);
                                                     }
 
-                                                    if (ZnajdijkaPlatnikaPo.ToLower() == "nazwa" && orderParties.Invoicee.Name != null)
+                                                    if (ZnajdzPlatnikaPo.ToLower() == "nazwa" && orderParties.Invoicee.Name != null)
                                                     {
-                                                        Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.Name, ZnajdijkaPlatnikaPo);
+                                                        Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.Name, ZnajdzPlatnikaPo);
                                                     }
 
-                                                    if (ZnajdijkaPlatnikaPo.ToLower() == "pw" && orderParties.Invoicee.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                    if (ZnajdzPlatnikaPo.ToLower() == "pw" && orderParties.Invoicee.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                     {
                                                         Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                     }
@@ -2500,7 +2499,7 @@ namespace i_OrderFromEDI_nexo
                                             }
                                         }
                                         #endregion
-                                        #region OrderParties.DelivertyPoint
+                                        #region OrderParties.DeliveryPoint
                                         if (orderParties.DeliveryPoint != null)
                                         {
                                             try
@@ -2515,14 +2514,14 @@ namespace i_OrderFromEDI_nexo
 
                                                 if (MiejsceDostawy == null)
                                                 {
-                                                    string ZnajdijkaMiejsceDostawyPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                    string ZnajdzMiejsceDostawyPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                    if (ZnajdijkaMiejsceDostawyPo.ToLower() == "nazwa" && orderParties.DeliveryPoint.Name != null)
+                                                    if (ZnajdzMiejsceDostawyPo.ToLower() == "nazwa" && orderParties.DeliveryPoint.Name != null)
                                                     {
-                                                        MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.Name, ZnajdijkaMiejsceDostawyPo);
+                                                        MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.Name, ZnajdzMiejsceDostawyPo);
                                                     }
 
-                                                    if (ZnajdijkaMiejsceDostawyPo.ToLower() == "pw" && orderParties.DeliveryPoint.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                    if (ZnajdzMiejsceDostawyPo.ToLower() == "pw" && orderParties.DeliveryPoint.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                     {
                                                         MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
 
@@ -2586,14 +2585,14 @@ namespace i_OrderFromEDI_nexo
 
                                                 if (OstatecznyOdbiorca == null)
                                                 {
-                                                    string ZnajdijkaOstatecznyOdbiorcaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                    string ZnajdzOstatecznyOdbiorcaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                    if (ZnajdijkaOstatecznyOdbiorcaPo.ToLower() == "nazwa" && orderParties.UltimateCustomer.Name != null)
+                                                    if (ZnajdzOstatecznyOdbiorcaPo.ToLower() == "nazwa" && orderParties.UltimateCustomer.Name != null)
                                                     {
-                                                        OstatecznyOdbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.UltimateCustomer.Name, ZnajdijkaOstatecznyOdbiorcaPo);
+                                                        OstatecznyOdbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.UltimateCustomer.Name, ZnajdzOstatecznyOdbiorcaPo);
                                                     }
 
-                                                    if (ZnajdijkaOstatecznyOdbiorcaPo.ToLower() == "pw" && orderParties.UltimateCustomer.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                    if (ZnajdzOstatecznyOdbiorcaPo.ToLower() == "pw" && orderParties.UltimateCustomer.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                     {
                                                         OstatecznyOdbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.UltimateCustomer.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                     }
@@ -2625,19 +2624,19 @@ namespace i_OrderFromEDI_nexo
                                                 {
                                                     listaBledow.Add("<OrderedBy> Nie znaleziono po ILN: " + orderParties.OrderedBy.ILN + "</OrderedBy>");
 
-                                                    string ZnajdijkaOsobySkladajacejZamowienie = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                    string ZnajdzOsobySkladajacejZamowienie = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                    if (ZnajdijkaOsobySkladajacejZamowienie.ToLower() == "nip" && orderParties.OrderedBy.TaxID != null)
+                                                    if (ZnajdzOsobySkladajacejZamowienie.ToLower() == "nip" && orderParties.OrderedBy.TaxID != null)
                                                     {
-                                                        OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.TaxID, ZnajdijkaOsobySkladajacejZamowienie);
+                                                        OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.TaxID, ZnajdzOsobySkladajacejZamowienie);
                                                     }
 
-                                                    if (ZnajdijkaOsobySkladajacejZamowienie.ToLower() == "nazwa" && orderParties.OrderedBy.Name != null)
+                                                    if (ZnajdzOsobySkladajacejZamowienie.ToLower() == "nazwa" && orderParties.OrderedBy.Name != null)
                                                     {
-                                                        OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.Name, ZnajdijkaOsobySkladajacejZamowienie);
+                                                        OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.Name, ZnajdzOsobySkladajacejZamowienie);
                                                     }
 
-                                                    if (ZnajdijkaOsobySkladajacejZamowienie.ToLower() == "pw" && orderParties.OrderedBy.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                    if (ZnajdzOsobySkladajacejZamowienie.ToLower() == "pw" && orderParties.OrderedBy.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                     {
                                                         OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                     }
@@ -2685,19 +2684,19 @@ namespace i_OrderFromEDI_nexo
                                                     {
                                                         listaBledow.Add("<Sender> Nie znaleziono po ILN: " + orderParties.Sender.ILN + "</Sender>");
 
-                                                        string ZnajdijkaNadawcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                        string ZnajdzNadawcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                        if (ZnajdijkaNadawcePo.ToLower() == "nip" && orderParties.Sender.TaxID != null)
+                                                        if (ZnajdzNadawcePo.ToLower() == "nip" && orderParties.Sender.TaxID != null)
                                                         {
-                                                            Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.TaxID, ZnajdijkaNadawcePo);
+                                                            Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.TaxID, ZnajdzNadawcePo);
                                                         }
 
-                                                        if (ZnajdijkaNadawcePo.ToLower() == "nazwa" && orderParties.Sender.Name != null)
+                                                        if (ZnajdzNadawcePo.ToLower() == "nazwa" && orderParties.Sender.Name != null)
                                                         {
-                                                            Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.Name, ZnajdijkaNadawcePo);
+                                                            Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.Name, ZnajdzNadawcePo);
                                                         }
 
-                                                        if (ZnajdijkaNadawcePo.ToLower() == "pw" && orderParties.Sender.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                        if (ZnajdzNadawcePo.ToLower() == "pw" && orderParties.Sender.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                         {
                                                             Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                         }
@@ -2729,19 +2728,19 @@ namespace i_OrderFromEDI_nexo
                                                 {
                                                     listaBledow.Add("<Receiver> Nie znaleziono po ILN: " + orderParties.Receiver.ILN + "</Receiver>");
 
-                                                    string ZnajdijkaOdbiorcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                    string ZnajdzOdbiorcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                    if (ZnajdijkaOdbiorcePo.ToLower() == "nip" && orderParties.Receiver.TaxID != null)
+                                                    if (ZnajdzOdbiorcePo.ToLower() == "nip" && orderParties.Receiver.TaxID != null)
                                                     {
-                                                        Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.TaxID, ZnajdijkaOdbiorcePo);
+                                                        Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.TaxID, ZnajdzOdbiorcePo);
                                                     }
 
-                                                    if (ZnajdijkaOdbiorcePo.ToLower() == "nazwa" && orderParties.Receiver.Name != null)
+                                                    if (ZnajdzOdbiorcePo.ToLower() == "nazwa" && orderParties.Receiver.Name != null)
                                                     {
-                                                        Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.Name, ZnajdijkaOdbiorcePo);
+                                                        Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.Name, ZnajdzOdbiorcePo);
                                                     }
 
-                                                    if (ZnajdijkaOdbiorcePo.ToLower() == "pw" && orderParties.Receiver.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                    if (ZnajdzOdbiorcePo.ToLower() == "pw" && orderParties.Receiver.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                     {
                                                         Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                     }
@@ -3009,23 +3008,23 @@ namespace i_OrderFromEDI_nexo
                                             {
                                                 listaBledow.Add("<Buyer> Nie znaleziono kupującego po ILN " + orderParties.Buyer.ILN + " </Buyer>");
 
-                                                string ZnajdijkaKontrahentaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                string ZnajdzKontrahentaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
                                                 // In this mapping the mode searches run without a
                                                 // null test on the value passed to them.
-                                                if (ZnajdijkaKontrahentaPo.ToLower() == "nip")
+                                                if (ZnajdzKontrahentaPo.ToLower() == "nip")
                                                 {
                                                     KontrahentZamawiajacy = new Podmiot();
-                                                    KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.TaxID, ZnajdijkaKontrahentaPo);
+                                                    KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.TaxID, ZnajdzKontrahentaPo);
                                                 }
 
-                                                if (ZnajdijkaKontrahentaPo.ToLower() == "nazwa")
+                                                if (ZnajdzKontrahentaPo.ToLower() == "nazwa")
                                                 {
                                                     KontrahentZamawiajacy = new Podmiot();
-                                                    KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.Name, ZnajdijkaKontrahentaPo);
+                                                    KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.Name, ZnajdzKontrahentaPo);
                                                 }
 
-                                                if (ZnajdijkaKontrahentaPo.ToLower() == "pw")
+                                                if (ZnajdzKontrahentaPo.ToLower() == "pw")
                                                 {
                                                     KontrahentZamawiajacy = new Podmiot();
                                                     KontrahentZamawiajacy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Buyer.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
@@ -3074,19 +3073,19 @@ namespace i_OrderFromEDI_nexo
                                                 Platnik = new Podmiot();
                                                 listaBledow.Add("<Invoicee> Nie znaleziono płatnika po ILN " + orderParties.Invoicee.ILN + " </Invoicee>");
 
-                                                string ZnajdijkaPlatnikaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                string ZnajdzPlatnikaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                if (ZnajdijkaPlatnikaPo.ToLower() == "nip")
+                                                if (ZnajdzPlatnikaPo.ToLower() == "nip")
                                                 {
-                                                    Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.TaxID, ZnajdijkaPlatnikaPo);
+                                                    Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.TaxID, ZnajdzPlatnikaPo);
                                                 }
 
-                                                if (ZnajdijkaPlatnikaPo.ToLower() == "nazwa")
+                                                if (ZnajdzPlatnikaPo.ToLower() == "nazwa")
                                                 {
-                                                    Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.Name, ZnajdijkaPlatnikaPo);
+                                                    Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.Name, ZnajdzPlatnikaPo);
                                                 }
 
-                                                if (ZnajdijkaPlatnikaPo.ToLower() == "pw")
+                                                if (ZnajdzPlatnikaPo.ToLower() == "pw")
                                                 {
                                                     Platnik = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Invoicee.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne);
                                                 }
@@ -3109,7 +3108,7 @@ namespace i_OrderFromEDI_nexo
                                         }
                                     }
                                     #endregion
-                                    #region OrderParties.DelivertyPoint
+                                    #region OrderParties.DeliveryPoint
                                     if (orderParties.DeliveryPoint != null)
                                     {
                                         try
@@ -3125,14 +3124,14 @@ namespace i_OrderFromEDI_nexo
                                             if (MiejsceDostawy == null)
                                             {
                                                 MiejsceDostawy = new Podmiot();
-                                                string ZnajdijkaMiejsceDostawyPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                string ZnajdzMiejsceDostawyPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                if (ZnajdijkaMiejsceDostawyPo.ToLower() == "nazwa")
+                                                if (ZnajdzMiejsceDostawyPo.ToLower() == "nazwa")
                                                 {
-                                                    MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.Name, ZnajdijkaMiejsceDostawyPo);
+                                                    MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.Name, ZnajdzMiejsceDostawyPo);
                                                 }
 
-                                                if (ZnajdijkaMiejsceDostawyPo.ToLower() == "pw")
+                                                if (ZnajdzMiejsceDostawyPo.ToLower() == "pw")
                                                 {
                                                     MiejsceDostawy = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.DeliveryPoint.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                 }
@@ -3191,14 +3190,14 @@ namespace i_OrderFromEDI_nexo
                                                 OstatecznyOdbiorca = new Podmiot();
                                                 listaBledow.Add("<UltimateCustomer> Nie znaleziono ostatecznego odbiorcy towarów po ILN " + orderParties.UltimateCustomer.ILN + " </UltimateCustomer>");
 
-                                                string ZnajdijkaOstatecznyOdbiorcaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                string ZnajdzOstatecznyOdbiorcaPo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                if (ZnajdijkaOstatecznyOdbiorcaPo.ToLower() == "nazwa")
+                                                if (ZnajdzOstatecznyOdbiorcaPo.ToLower() == "nazwa")
                                                 {
-                                                    OstatecznyOdbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.UltimateCustomer.Name, ZnajdijkaOstatecznyOdbiorcaPo);
+                                                    OstatecznyOdbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.UltimateCustomer.Name, ZnajdzOstatecznyOdbiorcaPo);
                                                 }
 
-                                                if (ZnajdijkaOstatecznyOdbiorcaPo.ToLower() == "pw" && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                if (ZnajdzOstatecznyOdbiorcaPo.ToLower() == "pw" && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                 {
                                                     OstatecznyOdbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.UltimateCustomer.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                 }
@@ -3265,19 +3264,19 @@ namespace i_OrderFromEDI_nexo
                                             {
                                                 listaBledow.Add("<OrderedBy> Nie znaleziono po ILN: " + orderParties.OrderedBy.ILN + "</OrderedBy>");
 
-                                                string ZnajdijkaOsobySkladajacejZamowienie = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                string ZnajdzOsobySkladajacejZamowienie = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                if (ZnajdijkaOsobySkladajacejZamowienie.ToLower() == "nip" && orderParties.OrderedBy.TaxID != null)
+                                                if (ZnajdzOsobySkladajacejZamowienie.ToLower() == "nip" && orderParties.OrderedBy.TaxID != null)
                                                 {
-                                                    OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.TaxID, ZnajdijkaOsobySkladajacejZamowienie);
+                                                    OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.TaxID, ZnajdzOsobySkladajacejZamowienie);
                                                 }
 
-                                                if (ZnajdijkaOsobySkladajacejZamowienie.ToLower() == "nazwa" && orderParties.OrderedBy.Name != null)
+                                                if (ZnajdzOsobySkladajacejZamowienie.ToLower() == "nazwa" && orderParties.OrderedBy.Name != null)
                                                 {
-                                                    OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.Name, ZnajdijkaOsobySkladajacejZamowienie);
+                                                    OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.Name, ZnajdzOsobySkladajacejZamowienie);
                                                 }
 
-                                                if (ZnajdijkaOsobySkladajacejZamowienie.ToLower() == "pw" && orderParties.OrderedBy.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                if (ZnajdzOsobySkladajacejZamowienie.ToLower() == "pw" && orderParties.OrderedBy.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                 {
                                                     OsobaSkladajacaZamowienie = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.OrderedBy.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                 }
@@ -3319,19 +3318,19 @@ namespace i_OrderFromEDI_nexo
                                                 {
                                                     listaBledow.Add("<Sender> Nie znaleziono po ILN: " + orderParties.Sender.ILN + "</Sender>");
 
-                                                    string ZnajdijkaNadawcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                    string ZnajdzNadawcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                    if (ZnajdijkaNadawcePo.ToLower() == "nip" && orderParties.Sender.TaxID != null)
+                                                    if (ZnajdzNadawcePo.ToLower() == "nip" && orderParties.Sender.TaxID != null)
                                                     {
-                                                        Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.TaxID, ZnajdijkaNadawcePo);
+                                                        Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.TaxID, ZnajdzNadawcePo);
                                                     }
 
-                                                    if (ZnajdijkaNadawcePo.ToLower() == "nazwa" && orderParties.Sender.Name != null)
+                                                    if (ZnajdzNadawcePo.ToLower() == "nazwa" && orderParties.Sender.Name != null)
                                                     {
-                                                        Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.Name, ZnajdijkaNadawcePo);
+                                                        Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.Name, ZnajdzNadawcePo);
                                                     }
 
-                                                    if (ZnajdijkaNadawcePo.ToLower() == "pw" && orderParties.Sender.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                    if (ZnajdzNadawcePo.ToLower() == "pw" && orderParties.Sender.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                     {
                                                         Nadawca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Sender.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                     }
@@ -3361,19 +3360,19 @@ namespace i_OrderFromEDI_nexo
                                             {
                                                 listaBledow.Add("<Receiver> Nie znaleziono po ILN: " + orderParties.Receiver.ILN + "</Receiver>");
 
-                                                string ZnajdijkaOdbiorcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
+                                                string ZnajdzOdbiorcePo = globalSettings.ObslugaWyszukiwania.WyszukiwaniePo.ToString();
 
-                                                if (ZnajdijkaOdbiorcePo.ToLower() == "nip" && orderParties.Receiver.TaxID != null)
+                                                if (ZnajdzOdbiorcePo.ToLower() == "nip" && orderParties.Receiver.TaxID != null)
                                                 {
-                                                    Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.TaxID, ZnajdijkaOdbiorcePo);
+                                                    Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.TaxID, ZnajdzOdbiorcePo);
                                                 }
 
-                                                if (ZnajdijkaOdbiorcePo.ToLower() == "nazwa" && orderParties.Receiver.Name != null)
+                                                if (ZnajdzOdbiorcePo.ToLower() == "nazwa" && orderParties.Receiver.Name != null)
                                                 {
-                                                    Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.Name, ZnajdijkaOdbiorcePo);
+                                                    Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.Name, ZnajdzOdbiorcePo);
                                                 }
 
-                                                if (ZnajdijkaOdbiorcePo.ToLower() == "pw" && orderParties.Receiver.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
+                                                if (ZnajdzOdbiorcePo.ToLower() == "pw" && orderParties.Receiver.ILN != null && globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne != null)
                                                 {
                                                     Odbiorca = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(orderParties.Receiver.ILN, globalSettings.ObslugaWyszukiwania.PoleWlasne.PoleWlasne, true);
                                                 }
@@ -3532,9 +3531,9 @@ namespace i_OrderFromEDI_nexo
                                 // A missing quantity becomes 0. Text such as "12.5" becomes "12,5"
                                 // before Convert.ToDecimal, and reads as 12.5 only under a culture
                                 // with a comma decimal separator.
-                                decimal ILOSCNumeric = listaPozycji[i].LineItem.OrderedQuantity != null ? Convert.ToDecimal(listaPozycji[i].LineItem.OrderedQuantity.Replace(".", ",")) : 0;
+                                decimal ilosc = listaPozycji[i].LineItem.OrderedQuantity != null ? Convert.ToDecimal(listaPozycji[i].LineItem.OrderedQuantity.Replace(".", ",")) : 0;
                                 // The line is added in the article's sales unit.
-                                pozycjaDokumentu = Zamowienie.Pozycje.Dodaj(_asortyment, ILOSCNumeric, _asortyment.JednostkaSprzedazy);
+                                pozycjaDokumentu = Zamowienie.Pozycje.Dodaj(_asortyment, ilosc, _asortyment.JednostkaSprzedazy);
 
 
 
@@ -3633,9 +3632,9 @@ namespace i_OrderFromEDI_nexo
                                         {
                                             if (listaPozycji[i].LineItem.OrderedUnitNetPrice != null && listaPozycji[i].LineItem.OrderedUnitPacksize != null)
                                             {
-                                                decimal aa = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitNetPrice.Replace(".", ","));
-                                                decimal bb = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitPacksize.Replace(".", ","));
-                                                pozycjaDokumentu.Cena.NettoPoRabacie = aa / bb;
+                                                decimal cena = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitNetPrice.Replace(".", ","));
+                                                decimal wielkoscOpakowania = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitPacksize.Replace(".", ","));
+                                                pozycjaDokumentu.Cena.NettoPoRabacie = cena / wielkoscOpakowania;
                                             }
                                             else if (listaPozycji[i].LineItem.OrderedUnitNetPrice != null)
                                             {
@@ -3687,9 +3686,9 @@ namespace i_OrderFromEDI_nexo
                                         {
                                             if (listaPozycji[i].LineItem.OrderedUnitGrossPrice != null && listaPozycji[i].LineItem.OrderedUnitPacksize != null)
                                             {
-                                                decimal aa = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitGrossPrice.Replace(".", ","));
-                                                decimal bb = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitPacksize.Replace(".", ","));
-                                                pozycjaDokumentu.Cena.BruttoPoRabacie = aa / bb;
+                                                decimal cena = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitGrossPrice.Replace(".", ","));
+                                                decimal wielkoscOpakowania = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitPacksize.Replace(".", ","));
+                                                pozycjaDokumentu.Cena.BruttoPoRabacie = cena / wielkoscOpakowania;
                                             }
                                             else if (listaPozycji[i].LineItem.OrderedUnitGrossPrice != null)
                                             {
@@ -3816,12 +3815,12 @@ namespace i_OrderFromEDI_nexo
                                 }
                                 try
                                 {
-                                    string zzzUwagi = "";
+                                    string uwagiPozycji = "";
                                     // Each note is joined as a space, the note and a newline. For
                                     // example, notes "A" and "B" give " A\n B\n".
                                     for (int j = 0; j < Uwagi.Count; j++)
                                     {
-                                        zzzUwagi = zzzUwagi + " " + Uwagi[j] + "\n";
+                                        uwagiPozycji = uwagiPozycji + " " + Uwagi[j] + "\n";
                                     }
 
                                     // The description is written only when the line has Remarks.
@@ -3829,7 +3828,7 @@ namespace i_OrderFromEDI_nexo
                                     // description the line already had.
                                     if (listaPozycji[i].LineItem.Remarks != null)
                                     {                                       
-                                        pozycjaDokumentu.Opis = (pozycjaDokumentu.Opis + listaPozycji[i].LineItem.Remarks + zzzUwagi);
+                                        pozycjaDokumentu.Opis = (pozycjaDokumentu.Opis + listaPozycji[i].LineItem.Remarks + uwagiPozycji);
                                     }                                   
                                 }
                                 catch (Exception e)
@@ -3852,7 +3851,7 @@ namespace i_OrderFromEDI_nexo
                                     {
                                         // The unit of measure is matched by the lower-cased name
                                         // "usługa". A null result is passed on as is.
-                                        JednostkaMiary uj = Sfera.PodajObiektTypu<InsERT.Moria.Asortymenty.IJednostkiMiar>().Dane.Wszystkie().Where(x => x.Nazwa.ToLower() == "usługa").FirstOrDefault();
+                                        JednostkaMiary jednostkaUslugi = Sfera.PodajObiektTypu<InsERT.Moria.Asortymenty.IJednostkiMiar>().Dane.Wszystkie().Where(x => x.Nazwa.ToLower() == "usługa").FirstOrDefault();
 
                                         var asartymentyUsługiJednorazowe = Sfera.PodajObiektTypu<InsERT.Moria.Asortymenty.IAsortymentyJednorazowe>();
 
@@ -3868,7 +3867,7 @@ namespace i_OrderFromEDI_nexo
                                                 asortyment.Dane.Symbol = listaPozycji[i].LineItem.EAN;                                               
                                                 asortyment.Dane.Nazwa = "Usługa jednorazowa, EAN: " + listaPozycji[i].LineItem.EAN + " " + listaPozycji[i].LineItem.ItemDescription;
                                                 asortyment.Dane.Opis = "EAN: " + listaPozycji[i].LineItem.EAN + "\nBuyerItemCode: " + listaPozycji[i].LineItem.BuyerItemCode + "\nSupplierItemCode: " + listaPozycji[i].LineItem.SupplierItemCode;
-                                                asortyment.UstawJednostkeMiary(uj);
+                                                asortyment.UstawJednostkeMiary(jednostkaUslugi);
                                                 // Saved before the search below, so that search
                                                 // finds the new record.
                                                 asortyment.Zapisz();
@@ -3881,8 +3880,8 @@ namespace i_OrderFromEDI_nexo
 
                                         // Here a null quantity throws, and this replacement line
                                         // ends with a logged error.
-                                        decimal ILOSCNumeriz = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedQuantity.Replace(".", ","));
-                                        var pozycjaUsługaJednorazowa = Zamowienie.Pozycje.Dodaj(asortymentUsługaJednorazowa, ILOSCNumeriz);
+                                        decimal ilosc = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedQuantity.Replace(".", ","));
+                                        var pozycjaUsługaJednorazowa = Zamowienie.Pozycje.Dodaj(asortymentUsługaJednorazowa, ilosc);
                                         pozycjaUsługaJednorazowa.LP = idPozycji;
 
                                         // Unit net price = price / pack size. Without both values,
@@ -3890,9 +3889,9 @@ namespace i_OrderFromEDI_nexo
                                         // price. With none of them, the price from the ERP stays.
                                         if (listaPozycji[i].LineItem.OrderedUnitNetPrice != null && listaPozycji[i].LineItem.OrderedUnitPacksize != null)
                                         {
-                                            decimal ll = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitNetPrice.Replace(".", ","));
-                                            decimal ss = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitPacksize.Replace(".", ","));
-                                            pozycjaUsługaJednorazowa.Cena.NettoPoRabacie = ll / ss;
+                                            decimal cena = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitNetPrice.Replace(".", ","));
+                                            decimal wielkoscOpakowania = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitPacksize.Replace(".", ","));
+                                            pozycjaUsługaJednorazowa.Cena.NettoPoRabacie = cena / wielkoscOpakowania;
                                         }
                                         else if (listaPozycji[i].LineItem.NetAmount != null)
                                         {
@@ -3913,7 +3912,7 @@ namespace i_OrderFromEDI_nexo
                         #endregion
                     }else
                     {
-                        #region GenrecznaMetoda
+                        #region GenerycznaMetoda
 
                         // Without a customer NIP, lines are matched by EAN barcode only, with no
                         // one-off services.
@@ -3928,25 +3927,22 @@ namespace i_OrderFromEDI_nexo
                         {
                             try
                             {
-                                Asortyment _asortyment = new Asortyment();
-
                                 // Only a result with Id above 0 counts as found.
-                                _asortyment = NexoHelperClass.Core.NexoHelperClass.Asortyment_Szukaj(listaPozycji[i].LineItem.EAN, NexoRozpoznajTowarPo.KodKreskowy);
+                                Asortyment _asortyment = NexoHelperClass.Core.NexoHelperClass.Asortyment_Szukaj(listaPozycji[i].LineItem.EAN, NexoRozpoznajTowarPo.KodKreskowy);
 
 
                                 PozycjaDokumentu pozycjaDokumentu = new PozycjaDokumentu();
 
                                 if (_asortyment != null && _asortyment.Id > 0)
                                 {
-                                    decimal ILOSCNumeric;
-                                    ILOSCNumeric = listaPozycji[i].LineItem.OrderedQuantity != null ? Convert.ToDecimal(listaPozycji[i].LineItem.OrderedQuantity.Replace(".", ",")) : 0;
-                                    pozycjaDokumentu = Zamowienie.Pozycje.Dodaj(_asortyment, ILOSCNumeric, _asortyment.JednostkaSprzedazy);
+                                    decimal ilosc = listaPozycji[i].LineItem.OrderedQuantity != null ? Convert.ToDecimal(listaPozycji[i].LineItem.OrderedQuantity.Replace(".", ",")) : 0;
+                                    pozycjaDokumentu = Zamowienie.Pozycje.Dodaj(_asortyment, ilosc, _asortyment.JednostkaSprzedazy);
                                     pozycjaDokumentu.LP = idPozycji;
                                     if (listaPozycji[i].LineItem.OrderedUnitNetPrice != null && listaPozycji[i].LineItem.OrderedUnitPacksize != null)
                                     {
-                                        decimal aa = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitNetPrice.Replace(".", ","));
-                                        decimal bb = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitPacksize.Replace(".", ","));
-                                        pozycjaDokumentu.Cena.NettoPoRabacie = aa / bb;
+                                        decimal cena = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitNetPrice.Replace(".", ","));
+                                        decimal wielkoscOpakowania = Convert.ToDecimal(listaPozycji[i].LineItem.OrderedUnitPacksize.Replace(".", ","));
+                                        pozycjaDokumentu.Cena.NettoPoRabacie = cena / wielkoscOpakowania;
                                     }
                                     else if (listaPozycji[i].LineItem.NetAmount != null)
                                     {
@@ -4040,7 +4036,6 @@ namespace i_OrderFromEDI_nexo
                 //Uzupełniamy pole własne
                 if(NazwaPolaWlasnego != "" && WartoscPolaWlasnego != "")
                 {
-                    var _linieDokumentuZamowieniaOdKlientow = Sfera.PodajObiektTypu<InsERT.Moria.Dokumenty.Logistyka.IZamowieniaOdKlientow>();
                     InsERT.Moria.PolaWlasne2.IZaawansowanePolaWlasne managerPW = Sfera.PodajObiektTypu<InsERT.Moria.PolaWlasne2.IZaawansowanePolaWlasne>();
                     InsERT.Moria.PolaWlasne2.IZaawansowanePoleWlasne pwDefinicja;
 
