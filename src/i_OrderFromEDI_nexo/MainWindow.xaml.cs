@@ -119,11 +119,11 @@ namespace i_OrderFromEDI_nexo
                                 // Each SprawdzIleZostalo call queries the database. With 3
                                 // successful demo imports logged, all three calls return 2 and the
                                 // controls are enabled.
-                                btnKonwertuj.IsEnabled = SprawdzIleZostalo() > 0 ? true : false;
+                                btnKonwertuj.IsEnabled = SprawdzIleZostalo() > 0;
                                 ladujSciezkeDoPlikow();
                                 string komunikat = SprawdzIleZostalo() > 0 ? "Wersja demo ograniczona do 5 dokumentów" : "Wersja demo wygasła ";
                                 UstawStatus(komunikat);
-                                ZablokujOdblokujElementy(SprawdzIleZostalo() > 0 ? true : false);
+                                ZablokujOdblokujElementy(SprawdzIleZostalo() > 0);
                                 lblLicencja.Content = "Licencja demo do: " + lic.DataWaznosci.ToString("dd-MM-yyyy");
                             }
                             else
@@ -158,7 +158,6 @@ namespace i_OrderFromEDI_nexo
                     Window win = this.ParentOfType<Window>();
                     if (win != null)
                     {
-                        RadWindow radWin = RadWindow.GetParentRadWindow(this);
                         win.ShowInTaskbar = true;
                         win.Title = mainWindow.Header.ToString();
                         win.Show();
@@ -173,7 +172,6 @@ namespace i_OrderFromEDI_nexo
                     Window win = this.ParentOfType<Window>();
                     if (win != null)
                     {
-                        RadWindow radWin = RadWindow.GetParentRadWindow(this);
                         win.ShowInTaskbar = true;
                         win.Title = mainWindow.Header.ToString();
                         win.Show();
@@ -222,7 +220,7 @@ namespace i_OrderFromEDI_nexo
             try
             {
                 Thread.Sleep(500);
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
 
 
@@ -231,7 +229,7 @@ namespace i_OrderFromEDI_nexo
                     // case-insensitively. Otherwise the method does nothing visible.
                     if (Environment.GetCommandLineArgs().Any(a => string.Compare(a, pName, true) == 0))
                     {
-                        LogowanieNexoLauncher addConn = string.IsNullOrEmpty(Properties.Settings.Default.User) ? addConn = new LogowanieNexoLauncher() : addConn = new LogowanieNexoLauncher(Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.User));
+                        LogowanieNexoLauncher addConn = string.IsNullOrEmpty(Properties.Settings.Default.User) ? new LogowanieNexoLauncher() : new LogowanieNexoLauncher(Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.User));
                         if (!string.IsNullOrEmpty(Properties.Settings.Default.Conn))
                             try
                             {
@@ -239,8 +237,8 @@ namespace i_OrderFromEDI_nexo
                                 // pairs, and the header uses the value of the second pair. For
                                 // "a=1;b=X" it reads "Logowanie do X". A malformed string just
                                 // leaves the default header.
-                                string[] result2 = Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn).Split(';');
-                                addConn.Set_Header = "Logowanie do " + result2[1].Split('=')[1];
+                                string[] polaczenie = Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn).Split(';');
+                                addConn.Set_Header = "Logowanie do " + polaczenie[1].Split('=')[1];
                             }
                             catch { }
                         addConn.Owner = Application.Current.MainWindow;
@@ -264,16 +262,16 @@ namespace i_OrderFromEDI_nexo
 
                             // True when the license is not a demo, or when it is a demo with
                             // documents left.
-                            bool a = SprawdzCzyDemo() ? SprawdzIleZostalo() > 0 ? true : false : true;
+                            bool czyMoznaWczytywac = !SprawdzCzyDemo() || SprawdzIleZostalo() > 0;
 
-                            ZablokujOdblokujElementy(SprawdzLicencje(true) & a);
+                            ZablokujOdblokujElementy(SprawdzLicencje(true) & czyMoznaWczytywac);
                         }
                     }
-                }));
+                });
             }
             catch (Exception ex)
             {
-                Application.Current.Dispatcher.Invoke((Action)(() => RadWindow.Alert(new DialogParameters { Content = "Błąd podczas uruchamiana aplikacji. " + ex.Message, Header = "Błąd" })));
+                Application.Current.Dispatcher.Invoke(() => RadWindow.Alert(new DialogParameters { Content = "Błąd podczas uruchamiana aplikacji. " + ex.Message, Header = "Błąd" }));
 
             }
         }
@@ -337,8 +335,6 @@ namespace i_OrderFromEDI_nexo
             }
             catch (Exception)
             {
-                OrderSetingsGlobal ustawienia = new OrderSetingsGlobal();
-
                 return null;
 
 
@@ -377,10 +373,10 @@ namespace i_OrderFromEDI_nexo
             {
                 if (lic.DataWaznosci >= DateTime.Today)
                 {
-                    this.Dispatcher.Invoke((Action)(() =>
+                    this.Dispatcher.Invoke(() =>
                     {
                         lblLicencja.Content = "Licencja do: " + lic.DataWaznosci.ToString("dd-MM-yyyy");
-                    }));
+                    });
                     return true;
                 }
                 else
@@ -542,17 +538,16 @@ namespace i_OrderFromEDI_nexo
         {
             while (status)
             {
-                string statust = komunikat;
-                UstawStatus(statust + " .");
+                UstawStatus(komunikat + " .");
                 Thread.Sleep(czas);
                 if (status == false) break;
-                UstawStatus(statust + " . .");
+                UstawStatus(komunikat + " . .");
                 Thread.Sleep(czas);
                 if (status == false) break;
-                UstawStatus(statust + " . . .");
+                UstawStatus(komunikat + " . . .");
                 Thread.Sleep(czas);
                 if (status == false) break;
-                UstawStatus(statust + " . . . .");
+                UstawStatus(komunikat + " . . . .");
                 Thread.Sleep(czas);
                 if (status == false) break;
             }
@@ -658,9 +653,8 @@ namespace i_OrderFromEDI_nexo
                     // Also stops the loop once the license expires, without changing the status
                     // text.
                     // A loop that a later Start has replaced ends here too.
-                    if (petla && nrPetli == nrOstatniejPetli && SprawdzLicencje(false))
-                    { }
-                    else break;
+                    if (!petla || nrPetli != nrOstatniejPetli || !SprawdzLicencje(false))
+                        break;
                 }
             }
             catch (Exception ex)
@@ -682,7 +676,7 @@ namespace i_OrderFromEDI_nexo
                 {
                     petla = true;
 
-                    var t = Task.Run(() =>
+                    Task.Run(() =>
                     {
 
                         Uruchom();
@@ -728,7 +722,7 @@ namespace i_OrderFromEDI_nexo
                     }
                 }
                 int poprawnie = 0;
-                int bleden = 0;
+                int bledne = 0;
                 for (int i = 0; i < ListaPlikow.Count; i++)
                 {
                     // Logged in per file. When this fails the file is left untouched and retried
@@ -741,12 +735,11 @@ namespace i_OrderFromEDI_nexo
                             try
                             {
                                 status = true;
-                                path = Properties.Settings.Default.Zrodlo + "\\" + ListaPlikow[i].ToString();
-                                XDocument xDoc = new XDocument();
+                                path = Properties.Settings.Default.Zrodlo + "\\" + ListaPlikow[i];
                                 // Loading the file as XML first makes malformed files fail with
                                 // XmlException, which is handled separately below, before the
                                 // deserializer sees them.
-                                xDoc = XDocument.Load(path);
+                                XDocument.Load(path);
                                 DocumentOrder OC = new DocumentOrder();
                                 Deserializer des = new Deserializer();
                                 // A false result leaves zakonczono false, so the finally block
@@ -754,7 +747,7 @@ namespace i_OrderFromEDI_nexo
                                 if (des.deserializeOrder(path, ref OC))
                                 {
                                     // Ended by status = false after this file.
-                                    Task t = Task.Run(() =>
+                                    Task.Run(() =>
                                     {
                                         UstawStatusPlywajacy("Wczytuję zamówienie: " + OC.OrderHeader.OrderNumber);
                                     });
@@ -777,7 +770,7 @@ namespace i_OrderFromEDI_nexo
                                             // Zrodlo with the new extension.
                                             if (ustawienia.ObslugaWczytania.CzyKopiowac && ustawienia.ObslugaWczytania.NazwaFolderu != null && !ustawienia.ObslugaWczytania.CzyZmieniacRozszerzenie)
                                             {
-                                                File.Move(path, Properties.Settings.Default.Archiwum + "\\" + ListaPlikow[i].ToString());
+                                                File.Move(path, Properties.Settings.Default.Archiwum + "\\" + ListaPlikow[i]);
                                                 zakonczono = true;
                                             }
 
@@ -786,14 +779,14 @@ namespace i_OrderFromEDI_nexo
                                                 // Replace ignores case and changes every
                                                 // occurrence. With ".done", both "zam.xml" and
                                                 // "zam.XML" become "zam.done".
-                                                string nazwa = Regex.Replace(ListaPlikow[i].ToString(), "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
+                                                string nazwa = Regex.Replace(ListaPlikow[i], "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
                                                 File.Move(path, Properties.Settings.Default.Archiwum + "\\" + nazwa);
                                                 zakonczono = true;
 
                                             }
                                             if (!ustawienia.ObslugaWczytania.CzyKopiowac && ustawienia.ObslugaWczytania.CzyZmieniacRozszerzenie && ustawienia.ObslugaWczytania.RozszerzeniePliku != null)
                                             {
-                                                string nazwa = Regex.Replace(ListaPlikow[i].ToString(), "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
+                                                string nazwa = Regex.Replace(ListaPlikow[i], "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
                                                 File.Move(path, Properties.Settings.Default.Zrodlo + "\\" + nazwa);
                                                 zakonczono = true;
                                             }
@@ -803,12 +796,12 @@ namespace i_OrderFromEDI_nexo
                                         // even when CzyPisacDoLogi is off.
                                         if (PobierzUstawieniaGlobalne().ObslugaBledow.CzyPisacDoLogi || czyDemo)
                                         {
-                                            ZapiszLogi(0, "Poprawnie wczytane zamowienie: " + OC.OrderHeader.OrderNumber + " z pliku " + ListaPlikow[i].ToString(), (OperacjeNexo.listaBledow != null ? KonwertujZListyNaString(OperacjeNexo.listaBledow) : "") + " " + (OperacjeNexo.listaBledowPozycji != null ? KonwertujZListyNaString(OperacjeNexo.listaBledowPozycji) : ""), 10000);
+                                            ZapiszLogi(0, "Poprawnie wczytane zamowienie: " + OC.OrderHeader.OrderNumber + " z pliku " + ListaPlikow[i], (OperacjeNexo.listaBledow != null ? KonwertujZListyNaString(OperacjeNexo.listaBledow) : "") + " " + (OperacjeNexo.listaBledowPozycji != null ? KonwertujZListyNaString(OperacjeNexo.listaBledowPozycji) : ""), 10000);
                                         }
                                     }
                                     else
                                     {
-                                        bleden++;
+                                        bledne++;
                                         string komunikat = "";
                                         if (OperacjeNexo.listaBledow != null && OperacjeNexo.listaBledow.Count > 0)
                                         {
@@ -830,7 +823,7 @@ namespace i_OrderFromEDI_nexo
                                         logi.Add(string.Format("Nie można zapisać zamówienia sprawdź logi błędów: \n \n {0}", komunikat.Length > 0 ? komunikat : " "));
                                         if (PobierzUstawieniaGlobalne().ObslugaBledow.CzyPisacDoLogi || czyDemo)
                                         {
-                                            ZapiszLogi(1, ListaPlikow[i].ToString(), komunikat + " \n" + KonwertujZListyNaString(logi), 10000);
+                                            ZapiszLogi(1, ListaPlikow[i], komunikat + " \n" + KonwertujZListyNaString(logi), 10000);
                                         }
                                         if (ustawienia.ObslugaWczytania.CzyUsuwac || (!ustawienia.ObslugaWczytania.CzyKopiowac && !ustawienia.ObslugaWczytania.CzyZmieniacRozszerzenie))
                                         {
@@ -841,19 +834,19 @@ namespace i_OrderFromEDI_nexo
                                         {
                                             if (ustawienia.ObslugaWczytania.CzyKopiowac && ustawienia.ObslugaWczytania.NazwaFolderu != null && !ustawienia.ObslugaWczytania.CzyZmieniacRozszerzenie)
                                             {
-                                                File.Move(path, Properties.Settings.Default.Archiwum + "\\" + ListaPlikow[i].ToString());
+                                                File.Move(path, Properties.Settings.Default.Archiwum + "\\" + ListaPlikow[i]);
                                                 zakonczono = true;
                                             }
 
                                             if (ustawienia.ObslugaWczytania.CzyKopiowac && ustawienia.ObslugaWczytania.NazwaFolderu != null && ustawienia.ObslugaWczytania.CzyZmieniacRozszerzenie && ustawienia.ObslugaWczytania.RozszerzeniePliku != null)
                                             {
-                                                string nazwa = Regex.Replace(ListaPlikow[i].ToString(), "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
+                                                string nazwa = Regex.Replace(ListaPlikow[i], "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
                                                 File.Move(path, Properties.Settings.Default.Archiwum + "\\" + nazwa);
                                                 zakonczono = true;
                                             }
                                             if (!ustawienia.ObslugaWczytania.CzyKopiowac && ustawienia.ObslugaWczytania.CzyZmieniacRozszerzenie && ustawienia.ObslugaWczytania.RozszerzeniePliku != null)
                                             {
-                                                string nazwa = Regex.Replace(ListaPlikow[i].ToString(), "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
+                                                string nazwa = Regex.Replace(ListaPlikow[i], "\\.xml", ustawienia.ObslugaWczytania.RozszerzeniePliku, RegexOptions.IgnoreCase);
                                                 File.Move(path, Properties.Settings.Default.Zrodlo + "\\" + nazwa);
                                                 zakonczono = true;
                                             }
@@ -866,22 +859,22 @@ namespace i_OrderFromEDI_nexo
                             }
                             catch (XmlException ex)
                             {
-                                logi.Add("Błąd wczytania pliku. Uszkodzona struktura pliku " + ListaPlikow[i].ToString() + " \nKod błędu: \n" + ex.Message);
+                                logi.Add("Błąd wczytania pliku. Uszkodzona struktura pliku " + ListaPlikow[i] + " \nKod błędu: \n" + ex.Message);
                                 if (PobierzUstawieniaGlobalne().ObslugaBledow.CzyPisacDoLogi || czyDemo)
                                 {
-                                    ZapiszLogi(1, ListaPlikow[i].ToString(), KonwertujZListyNaString(logi), 10000);
+                                    ZapiszLogi(1, ListaPlikow[i], KonwertujZListyNaString(logi), 10000);
                                 }
 
-                                bleden++;
+                                bledne++;
                             }
                             catch (Exception ex)
                             {
-                                logi.Add("Błąd wczytania pliku. Plik nie jest w formacie EDI XML Zamówienia \n" + ListaPlikow[i].ToString() + "\n\nLub \nData dostawy jest wcześniejsza niż data wprowadzenia  \nKod błędu: \n" + ex.Message);
+                                logi.Add("Błąd wczytania pliku. Plik nie jest w formacie EDI XML Zamówienia \n" + ListaPlikow[i] + "\n\nLub \nData dostawy jest wcześniejsza niż data wprowadzenia  \nKod błędu: \n" + ex.Message);
                                 if (PobierzUstawieniaGlobalne().ObslugaBledow.CzyPisacDoLogi || czyDemo)
                                 {
-                                    ZapiszLogi(1, ListaPlikow[i].ToString(), KonwertujZListyNaString(logi), 10000);
+                                    ZapiszLogi(1, ListaPlikow[i], KonwertujZListyNaString(logi), 10000);
                                 }
-                                bleden++;
+                                bledne++;
                             }
                             finally
                             {
@@ -891,7 +884,7 @@ namespace i_OrderFromEDI_nexo
                                 // up again.
                                 if (!zakonczono)
                                 {
-                                    string nazwa = Regex.Replace(ListaPlikow[i].ToString(), "\\.xml", ".USZKODZONY", RegexOptions.IgnoreCase);
+                                    string nazwa = Regex.Replace(ListaPlikow[i], "\\.xml", ".USZKODZONY", RegexOptions.IgnoreCase);
                                     // An exception here is not caught per file. It ends the whole
                                     // pass in the outer catch, and the summary status is not set.
                                     File.Move(path, Properties.Settings.Default.Zrodlo + "\\" + nazwa);
@@ -909,7 +902,7 @@ namespace i_OrderFromEDI_nexo
                     // Fixed 2 s pause after every listed file.
                     Thread.Sleep(2000);
                 }
-                UstawStatus($"Wczytano: {poprawnie}; Pominięto: {bleden}; Zakończono o  {DateTime.Now.ToString("HH:mm")}");
+                UstawStatus($"Wczytano: {poprawnie}; Pominięto: {bledne}; Zakończono o  {DateTime.Now.ToString("HH:mm")}");
             }
             catch (Exception ex)
             {
@@ -1168,10 +1161,10 @@ namespace i_OrderFromEDI_nexo
                     if (nazwa != "Dodaj nowy")
                     {
                         LocalMenu wybrany = JsonConvert.DeserializeObject<List<LocalMenu>>(Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.LocalSettings)).FirstOrDefault(x => x.Nazwa == nazwa);
-                        int result = wybrany != null ? wybrany.IDusera : 0;
-                        if (result > 0)
+                        int idUsera = wybrany != null ? wybrany.IDusera : 0;
+                        if (idUsera > 0)
                         {
-                            Ustawienia ustaw = new Ustawienia(result, nazwa, wybrany.NIP);
+                            Ustawienia ustaw = new Ustawienia(idUsera, nazwa, wybrany.NIP);
                             ustaw.Owner = Application.Current.MainWindow;
                             ustaw.ShowDialog();
 
@@ -1199,7 +1192,6 @@ namespace i_OrderFromEDI_nexo
                 Window win = this.ParentOfType<Window>();
                 if (win != null)
                 {
-                    RadWindow radWin = RadWindow.GetParentRadWindow(this);
                     win.ShowInTaskbar = true;
                     win.Title = mainWindow.Header.ToString();
                     win.Closed += (s, a) => { if (ni != null) ni.Dispose(); };
@@ -1234,7 +1226,6 @@ namespace i_OrderFromEDI_nexo
                         Window win = this.ParentOfType<Window>();
                         if (win != null)
                         {
-                            RadWindow radWin = RadWindow.GetParentRadWindow(this);
                             win.ShowInTaskbar = false;
                             win.Hide();
                             e.Cancel = true;
@@ -1251,7 +1242,6 @@ namespace i_OrderFromEDI_nexo
                         Window win = this.ParentOfType<Window>();
                         if (win != null)
                         {
-                            RadWindow radWin = RadWindow.GetParentRadWindow(this);
                             win.ShowInTaskbar = false;
                             win.Close();
 
@@ -1270,7 +1260,6 @@ namespace i_OrderFromEDI_nexo
             Window win = this.ParentOfType<Window>();
             if (win != null)
             {
-                RadWindow radWin = RadWindow.GetParentRadWindow(this);
                 win.ShowInTaskbar = false;
                 win.Hide();
                 // Must be cleared before Close, or the close handler would hide the window
@@ -1343,7 +1332,7 @@ namespace i_OrderFromEDI_nexo
                         {
                             lblLicencja.Content = "Licencja demo do: " + lic.DataWaznosci.ToString("dd-MM-yyyy");
                             UstawStatus("Wersja demo ograniczona do 5 dokumentów");
-                            ZablokujOdblokujElementy(SprawdzIleZostalo() > 0 ? true : false);
+                            ZablokujOdblokujElementy(SprawdzIleZostalo() > 0);
                         }
                         else
                         {
@@ -1422,9 +1411,7 @@ namespace i_OrderFromEDI_nexo
 
                             // The first login runs off the UI thread so the dots animation can
                             // update.
-                            var T = Task.Run(() => ZalogujDoSfery());
-
-                            await T;
+                            await Task.Run(() => ZalogujDoSfery());
                             // Sfera is normally already running at this point, so this second call
                             // returns true without logging in again.
                             if (ZalogujDoSfery())

@@ -80,12 +80,6 @@ namespace Telerik.Windows.Controls
             MessageBox.Show(Tekst(p.Content), Tekst(p.Header));
         }
 
-        public static RadWindow GetParentRadWindow(DependencyObject d)
-        {
-            RadWindow w = d as RadWindow;
-            return w ?? (d == null ? null : d.ParentOfType<RadWindow>());
-        }
-
         private static string Tekst(object o)
         {
             return o == null ? string.Empty : (o.ToString() ?? string.Empty);
