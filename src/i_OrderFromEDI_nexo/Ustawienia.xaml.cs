@@ -64,9 +64,8 @@ namespace i_OrderFromEDI_nexo
                             }
                         }
                     }
-                    catch (SqlException e)
+                    catch (SqlException)
                     {
-                        string blad = e.Message;
                     }
                 }
             }
@@ -75,16 +74,14 @@ namespace i_OrderFromEDI_nexo
                 // The stored value is encrypted JSON; it is decrypted before deserializing. This
                 // constructor has no outer catch, so a decrypt or JSON failure propagates to
                 // whoever opens the window.
-                OrderSetingsGlobal temp = JsonConvert.DeserializeObject<OrderSetingsGlobal>(Pomocne.Szyfrowanie.Deszyfrujv2(stan));
-                global = null;
-                global = temp;
+                global = JsonConvert.DeserializeObject<OrderSetingsGlobal>(Pomocne.Szyfrowanie.Deszyfrujv2(stan));
                 propertyGrid.Item = global;
             }
             else
             {
                 // Nested objects are created so the property grid can edit them. Save also reads
                 // global.ILNPodmiotu.ILN, which would throw on null.
-                OrderSetingsGlobal temp = new OrderSetingsGlobal()
+                global = new OrderSetingsGlobal()
                 {
                     ILNPodmiotu = new PomocneECOD.OrderGlobals.ILNPodmiotu(),
                     ObslugaBledow = new PomocneECOD.OrderGlobals.Bledy(),
@@ -95,8 +92,7 @@ namespace i_OrderFromEDI_nexo
                         PoleWlasne = new UstawPoleWlasne()
                     }
                 };
-                propertyGrid.Item = temp;
-                global = temp;
+                propertyGrid.Item = global;
             }
         }
         /// <summary>
@@ -136,24 +132,21 @@ namespace i_OrderFromEDI_nexo
                                 }
                             }
                         }
-                        catch (SqlException e)
+                        catch (SqlException)
                         {
-                            string blad = e.Message;
                         }
                     }
                 }
                 if (stan != "")
                 {
-                    OrderSetingsKlienta temp = JsonConvert.DeserializeObject<OrderSetingsKlienta>(Pomocne.Szyfrowanie.Deszyfrujv2(stan));
-                    local = null;
-                    local = temp;
+                    local = JsonConvert.DeserializeObject<OrderSetingsKlienta>(Pomocne.Szyfrowanie.Deszyfrujv2(stan));
                     propertyGrid.Item = local;
                     // The header names the customer only when saved settings were found.
                     ustawieniaWindow.Header = "Ustawienia dla " + nazwa;
                 }
                 else
                 {
-                    OrderSetingsKlienta temp = new OrderSetingsKlienta()
+                    local = new OrderSetingsKlienta()
                     {
                         TypDokumentu = NexoTypDokumentu.ZK,
                         ObslugaDuplikatow = new Duplikaty(),
@@ -200,15 +193,13 @@ namespace i_OrderFromEDI_nexo
                         SupplierItemCode = new UstawPoleWlasne()
                     };
                     // NIP is prefilled because saving per-customer settings refuses a null NIP.
-                    temp.NIP = nip;
-                    propertyGrid.Item = temp;
-                    local = temp;
+                    local.NIP = nip;
+                    propertyGrid.Item = local;
                 }
             }
             catch (Exception e)
             {
-                string blad = e.Message;
-                MessageBox.Show("Błąd wczytania ustawień klienta: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Błąd wczytania ustawień klienta: " + e.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         /// <summary>
@@ -225,14 +216,14 @@ namespace i_OrderFromEDI_nexo
             {
                 if (!lokalnie)
                 {
-                    bool nPanel = false;
+                    bool czyBrakSciezki = false;
 
                     // Only an empty order path blocks saving. An empty ILN with CzySprawdzacILN
                     // set shows a warning, but the save still goes ahead.
                     if (global.SciezkaZamowien == null || global.SciezkaZamowien == "")
                     {
                         MessageBox.Show("Pole ścieżki zamówień nie może być puste", "Komunikat", MessageBoxButton.OK, MessageBoxImage.Warning);
-                        nPanel = true;
+                        czyBrakSciezki = true;
                     }
                     if (global.ILNPodmiotu.ILN == null || global.ILNPodmiotu.ILN == "")
                     {
@@ -243,7 +234,7 @@ namespace i_OrderFromEDI_nexo
                         }
                     }
                     
-                    if (!nPanel)
+                    if (!czyBrakSciezki)
                     {
                         //dodanie i usunięcie programu do wczytywania zamówień z windows startup
                         try
@@ -265,7 +256,7 @@ namespace i_OrderFromEDI_nexo
                                     catch(Exception) { }
                                     // Stores the path of this assembly, so moving the program requires
                                     // saving again to update it.
-                                    key.SetValue("welrobex wczytywanie zamowien", Assembly.GetExecutingAssembly().Location.ToString());
+                                    key.SetValue("welrobex wczytywanie zamowien", Assembly.GetExecutingAssembly().Location);
                                 }
                             }
                             else
@@ -280,9 +271,8 @@ namespace i_OrderFromEDI_nexo
                                 catch(Exception) { }
                             }                           
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            string blad = ex.Message;
                         }
                         string stan = "";
                         using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
@@ -310,8 +300,7 @@ namespace i_OrderFromEDI_nexo
                                 }
                                 catch (SqlException e1)
                                 {
-                                    string blad = e1.Message;
-                                    MessageBox.Show("Błąd zapisu ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    MessageBox.Show("Błąd zapisu ustawień: " + e1.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
                                     return;
                                 }
                             }
@@ -320,9 +309,8 @@ namespace i_OrderFromEDI_nexo
                             {
                                 serializeGlobal = JsonConvert.SerializeObject(global);
                             }
-                            catch (Exception ex)
+                            catch (Exception)
                             {
-                                string wynik = ex.ToString();
                                 MessageBox.Show("Wystąpił błąd podczas serializacji ustawień globalnych \"serializeGlobal\"");
                                 // Returning leaves the window open with nothing written.
                                 return;
@@ -337,7 +325,7 @@ namespace i_OrderFromEDI_nexo
                                 try
                                 {
                                     int id = Convert.ToInt32(stan);
-                                    string serializeGlobalEndoded = Pomocne.Szyfrowanie.Szyfrujv2(serializeGlobal);
+                                    string serializeGlobalEncoded = Pomocne.Szyfrowanie.Szyfrujv2(serializeGlobal);
                                     if (id > 0)
                                     {
                                         using (SqlCommand command = new SqlCommand())
@@ -345,7 +333,7 @@ namespace i_OrderFromEDI_nexo
                                             command.Connection = conn;
                                             command.CommandType = CommandType.Text;
                                             command.CommandText = "UPDATE [dbo].[__welrobex_Parametry] SET Wartosc = @param1  WHERE id_parametru = @param2";
-                                            command.Parameters.AddWithValue("@param1", serializeGlobalEndoded);
+                                            command.Parameters.AddWithValue("@param1", serializeGlobalEncoded);
                                             command.Parameters.AddWithValue("@param2", id);
                                             try
                                             {
@@ -353,13 +341,12 @@ namespace i_OrderFromEDI_nexo
                                             }
                                             catch (SqlException ex)
                                             {
-                                                string blad = ex.Message;
-                                                MessageBox.Show("Błąd zapisu ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                                MessageBox.Show("Błąd zapisu ustawień: " + ex.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
                                                 return;
                                             }
                                             // The local copy is written only after the UPDATE
                                             // succeeded.
-                                            Properties.Settings.Default.GlobalSettings = serializeGlobalEndoded;
+                                            Properties.Settings.Default.GlobalSettings = serializeGlobalEncoded;
                                             Properties.Settings.Default.Save();
                                         }
                                     }
@@ -371,7 +358,7 @@ namespace i_OrderFromEDI_nexo
                             }
                             else  // wstawienie nowego wpisu do bazy danych
                             {
-                                string serializeGlobalEndoded = Pomocne.Szyfrowanie.Szyfrujv2(serializeGlobal);
+                                string serializeGlobalEncoded = Pomocne.Szyfrowanie.Szyfrujv2(serializeGlobal);
 
                                 using (SqlCommand command = new SqlCommand())
                                 {
@@ -386,18 +373,17 @@ namespace i_OrderFromEDI_nexo
                                     command.Parameters.AddWithValue("@param2", "i-OrderFromEDI nexo");
                                     command.Parameters.AddWithValue("@param3", "admin");
                                     command.Parameters.AddWithValue("@param4", "OrderGlobalSetings");
-                                    command.Parameters.AddWithValue("@param5", serializeGlobalEndoded);
+                                    command.Parameters.AddWithValue("@param5", serializeGlobalEncoded);
                                     try
                                     {
                                         command.ExecuteNonQuery();
                                     }
                                     catch (SqlException ex)
                                     {
-                                        string blad = ex.Message;
-                                        MessageBox.Show("Błąd zapisu ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        MessageBox.Show("Błąd zapisu ustawień: " + ex.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
                                         return;
                                     }
-                                    Properties.Settings.Default.GlobalSettings = serializeGlobalEndoded;
+                                    Properties.Settings.Default.GlobalSettings = serializeGlobalEncoded;
                                     Properties.Settings.Default.Save();
                                 }
                             }
@@ -446,15 +432,14 @@ namespace i_OrderFromEDI_nexo
                                 }
                                 catch (SqlException e1)
                                 {
-                                    string blad = e1.Message;
-                                    MessageBox.Show("Błąd zapisu ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    MessageBox.Show("Błąd zapisu ustawień: " + e1.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
                                     return;
                                 }
                             }
 
                             // Same rule as the shared path: a non-empty, all-digit id updates that
                             // row, anything else inserts.
-                            if (stan != "" && Enumerable.All(stan, char.IsDigit))
+                            if (stan != "" && stan.All(char.IsDigit))
                             {
                                 try
                                 {
@@ -474,8 +459,7 @@ namespace i_OrderFromEDI_nexo
                                             }
                                             catch (SqlException ex)
                                             {
-                                                string s = ex.Message;
-                                                MessageBox.Show("Błąd zapisu ustawień: " + s, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                                MessageBox.Show("Błąd zapisu ustawień: " + ex.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
                                                 return;
                                             }
                                         }
@@ -524,8 +508,7 @@ namespace i_OrderFromEDI_nexo
                                     }
                                     catch (SqlException ex)
                                     {
-                                        string s = ex.Message;
-                                        MessageBox.Show("Błąd zapisu ustawień: " + s, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        MessageBox.Show("Błąd zapisu ustawień: " + ex.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
                                         return;
                                     }
                                 }
@@ -580,12 +563,10 @@ namespace i_OrderFromEDI_nexo
                             }
                             catch (SqlException e1)
                             {
-                                string blad = e1.Message;
-                                MessageBox.Show("Błąd usuwania ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                MessageBox.Show("Błąd usuwania ustawień: " + e1.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
                                 return;
                             }
                         }
-                        string serializeGlobal = JsonConvert.SerializeObject(global);
                         if (stan != "" && stan.All(char.IsDigit))
                         {
                             try
@@ -605,8 +586,7 @@ namespace i_OrderFromEDI_nexo
                                         }
                                         catch (SqlException ex)
                                         {
-                                            string blad = ex.Message;
-                                            MessageBox.Show("Błąd usuwania ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                            MessageBox.Show("Błąd usuwania ustawień: " + ex.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
                                             return;
                                         }
                                         // The string "0" is what GlobalSettings holds after a
@@ -637,12 +617,9 @@ namespace i_OrderFromEDI_nexo
                     {
                         // The NIP now in the grid must belong to a contractor, but the row removed
                         // is always the one of the customer this window was opened for.
-                        Podmiot kontrahenci = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(local.NIP, NexoRozpoznajKontrahentaPo.NIP);
-                        if (kontrahenci.NIP != null)
+                        Podmiot kontrahent = NexoHelperClass.Core.NexoHelperClass.Kontrahent_Szukaj(local.NIP, NexoRozpoznajKontrahentaPo.NIP);
+                        if (kontrahent.NIP != null)
                         {
-                            int IDuser = _idWybranegoKlienta;
-                            string nazwa = kontrahenci.NazwaSkrocona;
-                            string nip2 = kontrahenci.NIP;
                             string stan = "";
                             using (SqlConnection conn = new SqlConnection(Pomocne.Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
                             {
@@ -651,7 +628,7 @@ namespace i_OrderFromEDI_nexo
                                 using (SqlCommand command = new SqlCommand(query, conn))
                                 {
                                     command.Parameters.AddWithValue("@aplikacja", Properties.Settings.Default.Nazwa);
-                                    command.Parameters.AddWithValue("@idUsera", IDuser);
+                                    command.Parameters.AddWithValue("@idUsera", _idWybranegoKlienta);
                                     try
                                     {
                                         using (SqlDataReader reader = command.ExecuteReader())
@@ -668,8 +645,7 @@ namespace i_OrderFromEDI_nexo
                                     }
                                     catch (SqlException e1)
                                     {
-                                        string blad = e1.Message;
-                                        MessageBox.Show("Błąd usuwania ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        MessageBox.Show("Błąd usuwania ustawień: " + e1.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
                                         return;
                                     }
                                 }
@@ -694,8 +670,7 @@ namespace i_OrderFromEDI_nexo
                                                 }
                                                 catch (SqlException ex)
                                                 {
-                                                    string blad = ex.Message;
-                                                    MessageBox.Show("Błąd usuwania ustawień: " + blad, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
+                                                    MessageBox.Show("Błąd usuwania ustawień: " + ex.Message, "Komunikat", MessageBoxButton.OK, MessageBoxImage.Error);
                                                     return;
                                                 }
                                             }
@@ -711,7 +686,7 @@ namespace i_OrderFromEDI_nexo
                         }
                         else
                         {
-                            RadWindow.Alert(new DialogParameters { Content = string.Format("Klient o numerze NIP: " + local.NIP + "\n Nie istenieje"), Header = "Sprawdź NIP" });
+                            RadWindow.Alert(new DialogParameters { Content = "Klient o numerze NIP: " + local.NIP + "\n Nie istenieje", Header = "Sprawdź NIP" });
                         }
                     }
                 }
