@@ -41,10 +41,7 @@ namespace i_OrderFromEDI_nexo
           OC = (DocumentOrder) serializer.Deserialize(reader);
         }
         
-        if (OC != null)
-          return true;
-        else
-          return false;
+        return OC != null;
         
       }
       catch (Exception ex)
@@ -57,12 +54,12 @@ namespace i_OrderFromEDI_nexo
       ref DocumentOrder OC,
       string nazwaPliku)
     {
-      bool flag = false;
+      bool czyZapisano = false;
       try
       {
         // Global settings are stored encrypted in the app settings and are decrypted and parsed on
         // every call.
-        OrderSetingsGlobal orderSetingsGlobal = JsonConvert.DeserializeObject<OrderSetingsGlobal>(Szyfrowanie.Deszyfrujv2(global::i_OrderFromEDI_nexo.Properties.Settings.Default.GlobalSettings));
+        OrderSetingsGlobal orderSetingsGlobal = JsonConvert.DeserializeObject<OrderSetingsGlobal>(Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.GlobalSettings));
         if (NexoHelperClass.Core.NexoHelperClass.CzySferaUruchomiona())
         {
           Podmiot podm = null;
@@ -95,18 +92,18 @@ namespace i_OrderFromEDI_nexo
                 // digits, e.g. "PL12345678" gives "12345678".
                 if (!nip.All(char.IsDigit))
                 {
-                  string temp = null;
-                  var listrl = nip.ToCharArray();
+                  string cyfry = null;
+                  var znaki = nip.ToCharArray();
 
-                  for (int q = 0; q < listrl.Length; q++)
+                  for (int q = 0; q < znaki.Length; q++)
                   {
-                    if (!listrl[q].ToString().All(char.IsDigit))
+                    if (!znaki[q].ToString().All(char.IsDigit))
                     {
-                      listrl[q] = 'c';
+                      znaki[q] = 'c';
                     }
-                    temp = temp + listrl[q].ToString();
+                    cyfry = cyfry + znaki[q].ToString();
                   }
-                  nip = temp.Replace("c", "");
+                  nip = cyfry.Replace("c", "");
                 }
               }
 
@@ -121,7 +118,7 @@ namespace i_OrderFromEDI_nexo
 
             if (podm != null)
             {
-              using (SqlConnection conn = new SqlConnection(Szyfrowanie.Deszyfrujv2(global::i_OrderFromEDI_nexo.Properties.Settings.Default.Conn)))
+              using (SqlConnection conn = new SqlConnection(Szyfrowanie.Deszyfrujv2(Properties.Settings.Default.Conn)))
               {
 
                 string query = "SELECT Wartosc FROM [dbo].[__welrobex_Parametry] WHERE id_usera = @idUsera AND Aplikacja = @aplikacja AND Nazwa != 'OrderGlobalSetings'";
@@ -130,7 +127,7 @@ namespace i_OrderFromEDI_nexo
                 using (SqlCommand command = new SqlCommand(query, conn))
                 {
                   command.Parameters.AddWithValue("@idUsera", podm.Id);
-                  command.Parameters.AddWithValue("@aplikacja", global::i_OrderFromEDI_nexo.Properties.Settings.Default.Nazwa ?? "");
+                  command.Parameters.AddWithValue("@aplikacja", Properties.Settings.Default.Nazwa ?? "");
                   try
                   {
                     using (SqlDataReader reader = command.ExecuteReader())
@@ -186,12 +183,12 @@ namespace i_OrderFromEDI_nexo
                       // errors are saved into that field.
                       if (orderSetingsGlobal.ObslugaBledow.CzyPisacDoPolaWlasnego && orderSetingsGlobal.ObslugaBledow.NazwaPolaWlasnego != null)
                       {
-                        flag = OperacjeNexo.Zamowienie_Zapisz(orderSetingsGlobal.ObslugaBledow.NazwaPolaWlasnego, KonwertujZListyNaString(OperacjeNexo.listaBledow) + " " + KonwertujZListyNaString(OperacjeNexo.listaBledowPozycji), out bledy) > 0;
+                        czyZapisano = OperacjeNexo.Zamowienie_Zapisz(orderSetingsGlobal.ObslugaBledow.NazwaPolaWlasnego, KonwertujZListyNaString(OperacjeNexo.listaBledow) + " " + KonwertujZListyNaString(OperacjeNexo.listaBledowPozycji), out bledy) > 0;
                       }
                       else
                       {
                         // The result is true only when the save returns a value above zero.
-                        flag = OperacjeNexo.Zamowienie_Zapisz(out bledy) > 0;
+                        czyZapisano = OperacjeNexo.Zamowienie_Zapisz(out bledy) > 0;
                       }
 
 
@@ -218,14 +215,14 @@ namespace i_OrderFromEDI_nexo
         {
           ErrorMessage = ErrorMessage + "Deserializer: Nie uruchomiono sfery \n";
         }
-        ErrorMessage = ErrorMessage + "Zwracam wynik zapisu " + flag.ToString() + "\n";
-        return flag;
+        ErrorMessage = ErrorMessage + "Zwracam wynik zapisu " + czyZapisano.ToString() + "\n";
+        return czyZapisano;
       }
       catch (Exception ex)
       {
         ErrorMessage = ErrorMessage + "ZapiszDokumentZamówieniaWNexo: " + ex.Message + "\n";
       }
-      return flag;
+      return czyZapisano;
     }
     /// <summary>
     /// Each item is followed by " \n". An empty list gives "". A null list is logged and also gives
@@ -233,19 +230,19 @@ namespace i_OrderFromEDI_nexo
     /// </summary>
     public string KonwertujZListyNaString(List<string> lista)
     {
-      string temp = "";
+      string wynik = "";
       try
       {
         for (int i = 0; i < lista.Count; i++)
         {
-          temp = temp + lista[i] + " \n"; ;
+          wynik = wynik + lista[i] + " \n";
         }
       }
       catch (Exception ex)
       {
         ErrorMessage = ErrorMessage + "Konwersja listy na string: " + ex.Message + "\n";
       }
-      return temp;
+      return wynik;
     }
   }
 }

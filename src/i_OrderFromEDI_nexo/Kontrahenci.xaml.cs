@@ -22,14 +22,14 @@ namespace i_OrderFromEDI_nexo
 
             // Only companies with Id above 100000 are listed at first; the search below draws on
             // all companies.
-            List<Podmiot> podmiots = podmioty.Dane.WszystkieFirmy().Where(x => x.Id > 100000).ToList();
+            List<Podmiot> firmy = podmioty.Dane.WszystkieFirmy().Where(x => x.Id > 100000).ToList();
 
 
 
-            for (int t = 0; t < podmiots.Count; t++)
+            for (int t = 0; t < firmy.Count; t++)
             {
-                listaKontrahentow.Items.Add(podmiots[t].NazwaSkrocona);
-                listaStatycznaPodmiotow.Add(podmiots[t]);
+                listaKontrahentow.Items.Add(firmy[t].NazwaSkrocona);
+                listaStatycznaPodmiotow.Add(firmy[t]);
             }
         }
 
@@ -44,16 +44,16 @@ namespace i_OrderFromEDI_nexo
             // Empty text keeps the last results rather than restoring the full list.
             if (tbSzukaj.Text != "")
             {
-                List<Podmiot> podmiots1 = podmioty.Dane.WszystkieFirmy().Where(x => x.NazwaSkrocona.Contains(tbSzukaj.Text)).ToList();
-                List<Podmiot> podmiots2 = podmioty.Dane.WszystkieFirmy().Where(x => x.NIP.Contains(tbSzukaj.Text)).ToList();
+                List<Podmiot> znalezione = podmioty.Dane.WszystkieFirmy().Where(x => x.NazwaSkrocona.Contains(tbSzukaj.Text)).ToList();
+                List<Podmiot> poNip = podmioty.Dane.WszystkieFirmy().Where(x => x.NIP.Contains(tbSzukaj.Text)).ToList();
 
                 // Adds tax-number matches after name matches, skipping ids already present, so
                 // each partner appears once.
-                for (int t = 0; t < podmiots2.Count; t++)
+                for (int t = 0; t < poNip.Count; t++)
                 {
-                    if (!podmiots1.Select(x => x.Id).Contains(podmiots2[t].Id))
+                    if (!znalezione.Select(x => x.Id).Contains(poNip[t].Id))
                     {
-                        podmiots1.Add(podmiots2[t]);
+                        znalezione.Add(poNip[t]);
                     }
 
                 }
@@ -62,10 +62,10 @@ namespace i_OrderFromEDI_nexo
                 listaKontrahentow.Items.Clear();
                 listaStatycznaPodmiotow.Clear();
 
-                for (int t = 0; t < podmiots1.Count; t++)
+                for (int t = 0; t < znalezione.Count; t++)
                 {
-                    listaKontrahentow.Items.Add(podmiots1[t].NazwaSkrocona);
-                    listaStatycznaPodmiotow.Add(podmiots1[t]);
+                    listaKontrahentow.Items.Add(znalezione[t].NazwaSkrocona);
+                    listaStatycznaPodmiotow.Add(znalezione[t]);
 
                 }
 

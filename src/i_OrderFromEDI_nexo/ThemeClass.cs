@@ -47,7 +47,6 @@ namespace i_OrderFromEDI_nexo
         {
             try
             {
-                Theme temp = new Theme();
                 ladujListe();
                 return listTheme.Where(x => x.Name == name).Select(x => x.Theme).FirstOrDefault();
             }
