@@ -3853,14 +3853,14 @@ namespace i_OrderFromEDI_nexo
                                         // "usługa". A null result is passed on as is.
                                         JednostkaMiary jednostkaUslugi = Sfera.PodajObiektTypu<InsERT.Moria.Asortymenty.IJednostkiMiar>().Dane.Wszystkie().Where(x => x.Nazwa.ToLower() == "usługa").FirstOrDefault();
 
-                                        var asartymentyUsługiJednorazowe = Sfera.PodajObiektTypu<InsERT.Moria.Asortymenty.IAsortymentyJednorazowe>();
+                                        var asortymentyUsługiJednorazowe = Sfera.PodajObiektTypu<InsERT.Moria.Asortymenty.IAsortymentyJednorazowe>();
 
                                         // One-off services are keyed by Symbol = EAN. One is
                                         // created the first time an EAN is missing and reused for
                                         // the same EAN in later orders and lines.
-                                        if (asartymentyUsługiJednorazowe.Dane.Wszystkie().ToList().Where(x => x.Symbol == listaPozycji[i].LineItem.EAN).FirstOrDefault() == null)
+                                        if (asortymentyUsługiJednorazowe.Dane.Wszystkie().ToList().Where(x => x.Symbol == listaPozycji[i].LineItem.EAN).FirstOrDefault() == null)
                                         {
-                                            using (var asortyment = asartymentyUsługiJednorazowe.Utworz())
+                                            using (var asortyment = asortymentyUsługiJednorazowe.Utworz())
                                             {
                                                 //Usługa jednorazowa
 
@@ -3876,7 +3876,7 @@ namespace i_OrderFromEDI_nexo
 
                                         // Read back after saving so the line refers to the stored
                                         // record.
-                                        AsortymentHistoria asortymentUsługaJednorazowa = asartymentyUsługiJednorazowe.Dane.Wszystkie().ToList().Where(x => x.Symbol == listaPozycji[i].LineItem.EAN).FirstOrDefault();
+                                        AsortymentHistoria asortymentUsługaJednorazowa = asortymentyUsługiJednorazowe.Dane.Wszystkie().ToList().Where(x => x.Symbol == listaPozycji[i].LineItem.EAN).FirstOrDefault();
 
                                         // Here a null quantity throws, and this replacement line
                                         // ends with a logged error.
